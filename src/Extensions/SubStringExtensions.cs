@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions
+{
+    /// <summary>
+    /// Методы расширения для выполнения операций с подстрокой
+    /// </summary>
+    internal static class SubStringExtensions
+    {
+        /// <summary>
+        /// Максимальная длина строки
+        /// </summary>
+        internal const int MAX_LENGHT_STRING = 26;
+
+        /// <summary>
+        /// Обрезает строку
+        /// </summary>
+        internal static string SubStrMaxLength(this string str)
+        {
+            if (str?.Length > MAX_LENGHT_STRING)
+            {
+                return str.Substring(0, MAX_LENGHT_STRING);
+            }
+            return str;
+        }
+
+        /// <summary>
+        /// Обрезает строку по словам
+        /// </summary>
+        internal static void SplitWord(string word,
+            bool limitSecondWordLength,
+            out string firstWord,
+            out string secondWord)
+        {
+            firstWord = word;
+            secondWord = string.Empty;
+
+            if (firstWord.Length <= MAX_LENGHT_STRING)
+            {
+                return;
+            }
+
+            var subFirstIndex = word.Length - MAX_LENGHT_STRING;
+            if (subFirstIndex > MAX_LENGHT_STRING & limitSecondWordLength)
+            {
+                subFirstIndex = MAX_LENGHT_STRING;
+            }
+            firstWord = word.Substring(0, MAX_LENGHT_STRING);
+            secondWord = word.Substring(MAX_LENGHT_STRING, subFirstIndex);
+        }
+
+        /// <summary>
+        /// Обрезает строку
+        /// </summary>
+        internal static IEnumerable<string> Substring(IEnumerable<string> strings)
+        {
+            var subStrings = new List<string>();
+
+            foreach (var intercostal in strings)
+            {
+                if (intercostal.Length > MAX_LENGHT_STRING)
+                {
+                    SplitWord(intercostal, false, out string crutch1, out string crutch2);
+                    subStrings.Add(crutch1);
+                    subStrings.Add(crutch2);
+                }
+                else
+                {
+                    subStrings.Add(intercostal);
+                }
+            }
+            strings = subStrings;
+            if (strings.Any(x => x.Length > MAX_LENGHT_STRING))
+            {
+                strings = Substring(strings);
+            }
+
+            return strings;
+        }
+    }
+}
