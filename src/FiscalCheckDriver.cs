@@ -1,12 +1,9 @@
-using Brarovo.Common;
 using Brarovo.Front.Api;
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.UI;
 using Brarovo.Front.Api.V9Preview6;
 using Brarovo.Front.Api.V9Preview6.UI;
-using Brarovo.Front.Api.Utils.Json;
-using Uni.Utils.Serialization;
 
 namespace Brarovo.Front.Api.DatecsCashRegisterPlugin {
     public class FiscalCheckDriver : IExternalCashRegisterDriver

@@ -1,12 +1,9 @@
-using Brarovo.Common;
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.UI;
 using Brarovo.Front.Api.V9Preview6;
-using Brarovo.Front.Api.V9Preview6.CommonData;
 using System;
 using System.Threading.Tasks;
-using Uni.Utils.Serialization;
 using static Brarovo.Front.Api.V9Preview6.UI.DialogWindowResult;
 using Convert = System.Convert;
 using Task = System.Threading.Tasks.Task;

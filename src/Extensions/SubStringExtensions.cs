@@ -28,7 +28,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions
         /// <summary>
         /// Обрезает строку по словам
         /// </summary>
-        internal static void SplitWord(string word,
+        internal static void SplitWord(this string word,
             bool limitSecondWordLength,
             out string firstWord,
             out string secondWord)
@@ -53,7 +53,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions
         /// <summary>
         /// Обрезает строку
         /// </summary>
-        internal static IEnumerable<string> Substring(IEnumerable<string> strings)
+        internal static IEnumerable<string> Substring(this IEnumerable<string> strings)
         {
             var subStrings = new List<string>();
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using Brarovo.Front.Api.Data.Orders;
 
 namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Models
@@ -21,6 +22,20 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Models
         /// имеет вторичный компонент.
         /// </summary>
         bool IsHalf => SecondaryComponent != null;
+
+        /// <summary>
+        /// Создает экземпляр по данным составной позиции заказа: основной и (для половинок) второй компонент.
+        /// </summary>
+        /// <param name="compoundItem">Заказанный составной элемент.</param>
+        public CompoundItem(IOrderCompoundItem compoundItem) :
+            base(compoundItem.PrimaryComponent, compoundItem.Size?.Name, compoundItem.Amount, compoundItem.AssignedModifiers)
+        {
+            Amount = CalculateAmount(compoundItem);
+            if (compoundItem.SecondaryComponent != null)
+            {
+                SecondaryComponent = new Item(compoundItem.SecondaryComponent, compoundItem.Size?.Name, Amount, Enumerable.Empty<IOrderModifierItem>());
+            }
+        }
 
         /// <summary>
         /// Создать элемент компонента для печати чеков.

@@ -13,7 +13,6 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
     using Brarovo.Front.Api.Devices;
     using Brarovo.Front.Api.Exceptions;
     using DatecsCashRegisterPlugin.Interface;
-    using Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Log;
     using Brarovo.Front.Api.UI;
 
     /// <summary>
@@ -34,7 +33,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 			}
 			else
 			{
-				this.FiscalCommand(() => ExecuteReceipt.Sale(_fP, firstPartName, secondPartName, taxGroup, singlePrice, quantity));
+				FiscalCommand(() => ExecuteReceipt.Sale(_fP, firstPartName, secondPartName, taxGroup, singlePrice, quantity));
 			}
 
 			this._log.FinishMethod();

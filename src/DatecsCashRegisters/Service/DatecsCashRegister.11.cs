@@ -37,7 +37,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             try
             {
                 // ReSharper disable once AssignNullToNotNullAttribute
-                _fPType = Type.GetTypeFromProgID(_progID);
+                _fPType = Type.GetType("FP3530.CFD_BGR, FP3530.Stub") ?? Type.GetTypeFromProgID(_progID);
                 _fP = Activator.CreateInstance(_fPType);
             }
             catch (Exception ex)

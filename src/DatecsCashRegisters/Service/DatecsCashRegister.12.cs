@@ -3,14 +3,11 @@ using System.Reflection;
 using System.Text;
 using System.Windows;
 using FP3530;
-using Brarovo.Front.Api.Data.Cash;
 using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.Exceptions;
 using Brarovo.Front.Api.UI;
 using Microsoft.Win32;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Controls;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Data;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
 
 namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service

@@ -8,11 +8,8 @@ using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.UI;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsCashRegisters.Internal;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Windows.View.DeviceIdentification;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface.ConstantsDevice;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Windows.View.WindowUsers;
+using static Brarovo.Front.Api.DatecsCashRegisterPlugin.Windows.View.WindowUsers;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
 
@@ -42,19 +39,19 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 					break;
 				case TypeReport.ZReportByDateRange:
 					p = "P,Z," + dataForReport.firstDate + "," + dataForReport.secondDate;
-					result = ExecuteCommands.execute_Command(_fP, 119, p, ref answer);
+					result = ExecuteCommands.CmdCommand(_fP, 119, p, ref answer);
 					break;
 				case TypeReport.XReportByDateRange:
 					p = "P,X," + dataForReport.firstDate + "," + dataForReport.secondDate;
-					result = ExecuteCommands.execute_Command(_fP, 119, p, ref answer);
+					result = ExecuteCommands.CmdCommand(_fP, 119, p, ref answer);
 					break;
 				case TypeReport.InvoicesReportByDateRange:
 					p = "P,P," + dataForReport.firstDate + "," + dataForReport.secondDate;
-					result = ExecuteCommands.execute_Command(_fP, 119, p, ref answer);
+					result = ExecuteCommands.CmdCommand(_fP, 119, p, ref answer);
 					break;
 				case TypeReport.FiscalReportByDateRange:
 					p = "P,F," + dataForReport.firstDate + "," + dataForReport.secondDate;
-					result = ExecuteCommands.execute_Command(_fP, 119, p, ref answer);
+					result = ExecuteCommands.CmdCommand(_fP, 119, p, ref answer);
 					break;
 			}
 
@@ -116,7 +113,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 				// сначала проводится обычный чек с пустой суммой (без нал), а затем чек с безналичной оплатой с пустой продажей
 				isFiscalOperation = !sales.Any(x => x.Sum == 0 && x.Price == 0 && x.ProductId == new Guid());
 			}
-			_log.FinishMethod(isFiscalOperation);
+			_log.FinishMethod(data: isFiscalOperation);
 			return isFiscalOperation;
 		}
 

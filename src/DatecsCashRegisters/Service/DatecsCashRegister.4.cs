@@ -10,7 +10,6 @@ using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Localization;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
 using Brarovo.Front.Api.Exceptions;
@@ -153,7 +152,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
             CheckStarted();
 
-            var cash = SalesHelper.DecimalToFormattedStrings(task.Sum);
+            var cash = SalesHelper.DecimalToFormattedStrings(task.Sum, "F2");
 
             FiscalCommand(() =>
                 DatecsExecuteCommands.ExecuteCommands.CmdCommand(_fP, COMMAND_CHASH_IN_CASH_OUT, cash, ref outputValue)

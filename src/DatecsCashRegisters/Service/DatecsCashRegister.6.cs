@@ -1,10 +1,8 @@
 using System;
 using Brarovo.Front.Api.Data.Device.Results;
 using Brarovo.Front.Api.Data.Device.Tasks;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.CustomSalesHelper;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.ProcessPayments;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;

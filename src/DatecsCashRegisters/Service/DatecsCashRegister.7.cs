@@ -8,28 +8,16 @@ using Brarovo.Front.Api.Data.Device.Results;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Payments;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.FiscalOperations;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Formatters;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Globals;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Length_Limit.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Length_Limit.Service;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.OperatorActions;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.PluginDialog;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Properties;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Receipt;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.reportData;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.SQLite.Interface;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.XReport.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.XReport.XReportEntitys;
+using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.Exceptions;
 using Brarovo.Front.Api.UI;
-using ExceptionExtensions = Brarovo.Front.Api.Exceptions.ExceptionExtensions;
 
 namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 {
@@ -78,7 +66,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
                 // create CmdCommand
                 FiscalCommand(() =>
-                    FP.CmdCommand(typeof(ExecuteCommands), _fP, CMD_FISCAL_OPEN, "", ref output)
+                    ExecuteCommands.CmdCommand(_fP, CMD_FISCAL_OPEN, "", ref output)
                 );
 
                 var lastchequeNumber = SalesHelper.TryGetLastChequeNumber(output);
@@ -90,7 +78,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                 {
                     string invoiceNumber = orderEntity.InvoiceNumber.ToString();
                     FiscalCommand(() =>
-                        FP.RefundInvoiceOpen(typeof(ExecuteReceiptInvoice), _fP, operatorNumber, OPERATOR_PASSWORD,
+                        ExecuteReceiptInvoice.RefundInvoiceOpen(_fP, operatorNumber, OPERATOR_PASSWORD,
                                              tillNumber,
                                              invoiceNumber,
                                              UNP,
@@ -106,7 +94,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                 else
                 {
                     FiscalCommand(() =>
-                        FP.OpenRefund(typeof(ExecuteReceiptFiscal), _fP, operatorNumber, OPERATOR_PASSWORD, tillNumber,
+                        ExecuteReceiptFiscal.OpenRefund(_fP, operatorNumber, OPERATOR_PASSWORD, tillNumber,
                                       UNP,
                                       storno_Type,
                                       storno_DocumentNumber,

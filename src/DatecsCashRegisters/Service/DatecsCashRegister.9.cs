@@ -1,6 +1,5 @@
 using System;
 using Brarovo.Front.Api.Data.Device;
-using Brarovo.Front.Api.Data.Device.Reports;
 using Brarovo.Front.Api.Data.Device.Results;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Data.Common;

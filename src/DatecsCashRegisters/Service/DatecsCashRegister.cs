@@ -12,17 +12,13 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
     using Brarovo.Front.Api.Data.Device.Tasks;
     using Brarovo.Front.Api.Data.Orders;
     using Brarovo.Front.Api.Devices;
-    using Brarovo.Front.Api.DependencyInjection;
     using Brarovo.Front.Api.DatecsCashRegisterPlugin;
     using Brarovo.Front.Api.Exceptions;
-    using DatecsCashRegisterPlugin.Exceptions;
     using DatecsCashRegisterPlugin.Interface;
     using DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
     using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
     using Resourses;
     using UI;
-    using Data.View;
-    using FP3530Lib;
     using Newtonsoft.Json;
 
     [Localizable(false)]

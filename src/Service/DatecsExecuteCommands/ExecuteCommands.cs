@@ -4,7 +4,6 @@ using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
 using FP3530;
 using Brarovo.Front.Api.UI;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.ModelsDataTransferObject;
 
 namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands
 {

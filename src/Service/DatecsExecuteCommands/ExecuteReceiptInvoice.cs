@@ -1,6 +1,7 @@
 using FP3530;
 using System;
 using System.Reflection;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
 
 namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands
