@@ -303,7 +303,8 @@ namespace FP3530
         private static void Counters(Dictionary<string, string> o)
         {
             o["AllReceiptCount"] = _lastDoc.ToString(Inv);
-            o["FiscalReceiptCount"] = _fiscalCount.ToString(Inv);
+            // the receipt's document number in the journal: storno and copies refer to it
+            o["FiscalReceiptCount"] = (_receipt?.Doc.Number ?? _lastDoc).ToString(Inv);
             o["StornoReceiptCount"] = _stornoCount.ToString(Inv);
         }
 

@@ -122,3 +122,65 @@ namespace Brarovo.Front.Api
         public bool FullCheque { get; set; }
     }
 }
+
+namespace Brarovo.Front.Api.Data.Orders
+{
+    // The front's orders as the host builds them for a run.
+    public sealed class Order : IOrder
+    {
+        public Guid Id { get; set; } = Guid.NewGuid();
+        public Guid? StornedOrderId { get; set; }
+        public List<IOrderItem> Items { get; set; } = new List<IOrderItem>();
+        IEnumerable<IOrderItem> IOrder.Items => Items;
+    }
+
+    public sealed class PastOrder : IPastOrder { public Guid Id { get; set; } }
+
+    public sealed class Product : IProduct, IMeasuringUnit, ITaxCategory, IProductSize
+    {
+        public string Name { get; set; }
+        public string FullName { get; set; }
+        public string UnitName { get; set; } = "pcs";
+        public decimal? VatPercent { get; set; }
+        public IMeasuringUnit MeasuringUnit => this;
+        public ITaxCategory TaxCategory => this;
+        string IMeasuringUnit.Name => UnitName;
+    }
+
+    public sealed class OrderModifierItem : IOrderModifierItem
+    {
+        public IProduct Product { get; set; }
+        public decimal Amount { get; set; }
+        public decimal Price { get; set; }
+        public decimal ResultSum { get; set; }
+    }
+
+    public sealed class OrderProductItem : IOrderProductItem
+    {
+        public IProduct Product { get; set; }
+        public decimal Amount { get; set; }
+        public decimal Price { get; set; }
+        public decimal ResultSum { get; set; }
+        public decimal? TaxPercent { get; set; }
+        public List<IOrderModifierItem> AssignedModifiers { get; set; } = new List<IOrderModifierItem>();
+        IEnumerable<IOrderModifierItem> IOrderProductItem.AssignedModifiers => AssignedModifiers;
+    }
+
+    public sealed class OrderCompoundItemComponent : IOrderCompoundItemComponent
+    {
+        public IProduct Product { get; set; }
+        public decimal Price { get; set; }
+        public decimal ResultSum { get; set; }
+        public decimal? TaxPercent { get; set; }
+    }
+
+    public sealed class OrderCompoundItem : IOrderCompoundItem
+    {
+        public decimal Amount { get; set; }
+        public IProductSize Size { get; set; }
+        public IOrderCompoundItemComponent PrimaryComponent { get; set; }
+        public IOrderCompoundItemComponent SecondaryComponent { get; set; }
+        public List<IOrderModifierItem> AssignedModifiers { get; set; } = new List<IOrderModifierItem>();
+        IEnumerable<IOrderModifierItem> IOrderCompoundItem.AssignedModifiers => AssignedModifiers;
+    }
+}

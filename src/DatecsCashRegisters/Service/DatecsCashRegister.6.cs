@@ -74,8 +74,8 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                 clientName = chequeTask?.CustomerDetailsInfo?.Name?.SubStrMaxLength() ?? string.Empty;
             }
 
-            FiscalCommand(() => ExecuteReceiptInvoice.PrintClientInfo(_fP, EILType, taxNo, sellerName, receiverName,
-                clientName, EIK, customerAddress));
+            FiscalCommand(() => ExecuteReceiptInvoice.PrintClientInfo(_fP, EILType, EIK, sellerName, receiverName,
+                clientName, taxNo, customerAddress));
             _log.FinishMethod();
         }
 
