@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Brarovo.Front.Api;
+using Brarovo.Front.Api.Data.Device;
 using Brarovo.Front.Api.Data.Device.Settings;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Data.Orders;
@@ -33,7 +34,7 @@ namespace Example
             front.CashRegisters[deviceId] = new CashRegisterInfo { Id = deviceId };
             var device = factory.Create(deviceId, settings);
             device.Start();
-            Console.WriteLine($"EXAMPLE| device state: {device.GetDeviceInfo().State}");
+            Console.WriteLine($"EXAMPLE| device started by TCP/IP at 127.0.0.1:4999: {(device.GetDeviceInfo().State == State.Work ? "working" : "not working")}");
             device.DoOpenSession(new OpenSessionTask(), null, viewManager);
 
             var order = new Order();
@@ -60,6 +61,7 @@ namespace Example
             device.Stop();
             plugin.Dispose();
             Console.WriteLine($"EXAMPLE| plug-in disposed, factories still registered: {front.CashRegisterFactories.Count}");
+            Console.WriteLine($"EXAMPLE| the front's log is {Path.Combine(front.DataDirectory, "front.log")}");
             Console.WriteLine($"EXAMPLE| the printer's paper is in {Path.Combine(front.DataDirectory, "FP3530-paper.txt")}");
             return 0;
         }

@@ -1,6 +1,6 @@
 // Stand-in for the front program that loads the plug-in, not the real one: it keeps what the
 // plug-in registers, answers the plug-in's questions from what the host gave it, and writes
-// messages and log lines to the console and to front.log in the data folder.
+// messages to the console and messages and log lines to front.log in the data folder.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -56,12 +56,12 @@ namespace Brarovo.Front.Api
         {
             var line = $"[{kind}] {source}: {message}";
             Messages.Add(line);
+            Console.WriteLine("FRONT| " + line);
             Write("FRONT| " + line);
         }
 
         private void Write(string line)
         {
-            Console.WriteLine(line);
             File.AppendAllText(Path.Combine(DataDirectory, "front.log"), line + Environment.NewLine);
         }
 
