@@ -190,7 +190,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
         /// Осуществляет вставку записи о платеже в базу данных плагина.
         /// </summary>
         /// <param name="paymentEntity">Данные о платеже, подлежащие вставке в базу данных.</param>
-        internal void InsertPaymentEntity(PaymentEntity paymentEntity)
+        internal void AddPaymentEntity(PaymentEntity paymentEntity)
             => ExecuteDatabaseOperation(() =>
             {
                 // A PaymentId that is already stored is skipped without error, so repeated calls

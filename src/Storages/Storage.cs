@@ -110,7 +110,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
             _log.StartMethod();
             using (var dataContext = GetDataContext())
             {
-                dataContext.InsertPaymentEntity(paymentEntity);
+                dataContext.AddPaymentEntity(paymentEntity);
                 // FinishMethod is logged only when the insert did not throw.
                 _log.FinishMethod();
             }

@@ -95,6 +95,7 @@ namespace DatecsCashRegisterPlugin.Tests
         /// <summary>What the printer stand-in printed since the last mark.</summary>
         protected string Paper()
         {
+            if (!File.Exists(PaperFile)) return "";
             using (var stream = File.OpenRead(PaperFile))
             {
                 stream.Seek(_paperMark, SeekOrigin.Begin);
