@@ -50,6 +50,7 @@ namespace DatecsCashRegisterPlugin.Tests
             var row = new Storage().TryGetOrderEntityByOrderId(task.OrderId);
             Assert.Matches(@"^DT000001-0001-\d{7}$", row.UNP);
             Assert.Contains("UNP " + row.UNP, paper);
+            AssertRow(paper, "OP 1 TILL 1", "No " + row.UNP.Substring(row.UNP.Length - 7)); // the next receipt's number
             Assert.Equal(result.DocumentNumber.ToString(), row.FiscalReceiptCount);
             Assert.Equal(7, row.OrderNumber);
             Assert.False(row.IsInvoice);

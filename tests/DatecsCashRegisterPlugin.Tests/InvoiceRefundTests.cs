@@ -106,6 +106,8 @@ namespace DatecsCashRegisterPlugin.Tests
 
             AssertRow(Paper(), "INVOICE No", "0000000020");
             Assert.Equal(20, new Storage().TryGetOrderEntityByOrderId(task.OrderId).InvoiceNumber);
+            device.DoCheque(Invoice(Sale("Tea", 1, 2m)), View, new OperationDataContext(), Front);
+            AssertRow(Paper(), "INVOICE No", "0000000021"); // the range runs to 30
         }
 
         [Fact]
