@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Brarovo.Front.Api;
 using Brarovo.Front.Api.Data.Device.Documents.Fiscal;
@@ -148,8 +147,8 @@ namespace DatecsCashRegisterPlugin.Tests
             prepaid.TextAfterCheque = new Document { Markup = new XElement("doc", new XElement("line", "Thank you")) };
             device.DoCheque(PaidCash(prepaid), View, new OperationDataContext(), Front);
 
-            var lines = PaperLines();
-            Assert.Matches(Row("  DISCOUNT", "-3.00 B"), string.Join("\n", lines));
+            var lines = Lines(Paper());
+            AssertRow(string.Join("\n", lines), "  DISCOUNT", "-3.00 B");
             var prepaymentLine = Array.IndexOf(lines, "Prepayment: 3.00");
             Assert.True(prepaymentLine > Array.FindIndex(lines, l => l.StartsWith("CASH")), "prepayment line after the payments");
             Assert.Equal(prepaymentLine + 1, Array.IndexOf(lines, "Thank you"));
@@ -182,7 +181,7 @@ namespace DatecsCashRegisterPlugin.Tests
 
             device.DoCheque(task, View, new OperationDataContext(), Front);
 
-            var lines = PaperLines();
+            var lines = Lines(Paper());
             var first = Array.IndexOf(lines, name.Substring(0, 26));
             Assert.True(first >= 0, "first row of the name");
             Assert.Equal(name.Substring(26, 26), lines[first + 1]);
@@ -204,7 +203,7 @@ namespace DatecsCashRegisterPlugin.Tests
 
             device.DoCheque(PaidCash(Cheque(tea, coffee, juice)), View, new OperationDataContext(), Front);
 
-            var lines = PaperLines().ToList();
+            var lines = Lines(Paper()).ToList();
             Assert.Single(lines, "Maria");
             Assert.Single(lines, "Ivan");
             Assert.True(lines.IndexOf("Ivan") < lines.IndexOf("Coffee"));
@@ -234,7 +233,7 @@ namespace DatecsCashRegisterPlugin.Tests
 
             device.DoCheque(PaidCash(task), View, new OperationDataContext(), Front);
 
-            var lines = PaperLines();
+            var lines = Lines(Paper());
             var printed = string.Join("\n", lines);
             var expected = new[] { Divider, "Pizza", "Cheese", Divider, "Margherita L", Divider, "Diavola L", Divider };
             Assert.Equal(expected, lines.Where(l => expected.Contains(l)));
@@ -252,16 +251,11 @@ namespace DatecsCashRegisterPlugin.Tests
             prepaid.PrepaymentSum = 3.50m;
             device.DoCheque(PaidCash(prepaid), View, new OperationDataContext(), Front);
 
-            lines = PaperLines();
+            lines = Lines(Paper());
             Assert.Contains("Summary line", lines);
             Assert.DoesNotContain("Pizza", lines);
             Assert.DoesNotContain(Divider, lines);
         }
 
-        private string[] PaperLines() => Paper().Replace("\r", "").Split('\n');
-
-        private static string Row(string left, string right) => "(?m)^" + Regex.Escape(left) + " +" + Regex.Escape(right) + "\r?$";
-
-        private static void AssertRow(string paper, string left, string right) => Assert.Matches(Row(left, right), paper);
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Brarovo.Front.Api;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Data.Orders;
@@ -34,12 +33,8 @@ namespace DatecsCashRegisterPlugin.Tests
             var paper = Paper();
             AssertRow(paper, "INVOICE No", "0000000100");
             AssertRow(paper, "  1.000 x 120.00", "120.00 B");
-            var lines = Lines(paper);
-            Assert.Contains("EIK: 204567891", lines);
-            Assert.Contains("TAX No: BG204567891", lines);
-            Assert.Contains("BUYER: " + CustomerName.Substring(0, 26), lines);
-            Assert.Contains("ADDRESS: Sofia, 1 Vitosha Blvd", lines);
-            Assert.Contains("SELLER: Anna", lines);
+            AssertClientInfo(paper);
+            Assert.Contains("SELLER: Anna", Lines(paper));
             Assert.Contains("INVOICE CLOSED", paper);
             Assert.Equal(before.TotalIncomeSum + 120m, result.TotalIncomeSum);
 
@@ -167,11 +162,7 @@ namespace DatecsCashRegisterPlugin.Tests
             var paper = Paper();
             Assert.Contains("STORNO INVOICE", paper);
             AssertRow(paper, "INVOICE No", "0000000300");
-            var lines = Lines(paper);
-            Assert.Contains("EIK: 204567891", lines);
-            Assert.Contains("TAX No: BG204567891", lines);
-            Assert.Contains("BUYER: " + CustomerName.Substring(0, 26), lines);
-            Assert.Contains("ADDRESS: Sofia, 1 Vitosha Blvd", lines);
+            AssertClientInfo(paper);
             Assert.Contains("STORNO CLOSED", paper);
         }
 
@@ -279,14 +270,19 @@ namespace DatecsCashRegisterPlugin.Tests
             return order;
         }
 
+        /// <summary>The customer's lines of an invoice or invoice storno, the buyer's name cut at 26.</summary>
+        private static void AssertClientInfo(string paper)
+        {
+            var lines = Lines(paper);
+            Assert.Contains("EIK: 204567891", lines);
+            Assert.Contains("TAX No: BG204567891", lines);
+            Assert.Contains("BUYER: " + CustomerName.Substring(0, 26), lines);
+            Assert.Contains("ADDRESS: Sofia, 1 Vitosha Blvd", lines);
+        }
+
         private static OrderEntity Row(Guid orderId, string unp) => new OrderEntity
         {
             OrderId = orderId, UNP = unp, FiscalReceiptCount = "1", OrderNumber = 3, DateTime = "181226103000", InvoiceNumber = -1
         };
-
-        private static string[] Lines(string paper) => paper.Replace("\r", "").Split('\n');
-
-        private static void AssertRow(string paper, string left, string right) =>
-            Assert.Matches("(?m)^" + Regex.Escape(left) + " +" + Regex.Escape(right) + "\r?$", paper);
     }
 }

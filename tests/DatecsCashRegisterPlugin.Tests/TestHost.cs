@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Brarovo.Front.Api;
 using Brarovo.Front.Api.Data.Device.Settings;
 using Brarovo.Front.Api.Data.Device.Tasks;
@@ -102,6 +103,12 @@ namespace DatecsCashRegisterPlugin.Tests
                 return new StreamReader(stream).ReadToEnd();
             }
         }
+
+        protected static string[] Lines(string paper) => paper.Replace("\r", "").Split('\n');
+
+        /// <summary>A paper row with the left text, spaces, then the right text at the end.</summary>
+        protected static void AssertRow(string paper, string left, string right) =>
+            Assert.Matches("(?m)^" + Regex.Escape(left) + " +" + Regex.Escape(right) + "\r?$", paper);
 
         private static string PaperFile => Path.Combine(DataDirectory, "FP3530-paper.txt");
     }
