@@ -88,9 +88,9 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
         {
             ExecuteDatabaseOperation(() =>
             {
-                // The lookup also matches on Id and on the storned order, so the row found may
-                // have a different OrderId from the incoming order.
-                var orderState = GetDataContext(order.OrderId);
+                // Only the row stored under the same OrderId is replaced; the row of an order that
+                // this one refunds or stornos stays.
+                var orderState = TryGetOrderStateBeStornedOrderId(order.OrderId);
 
                 if (orderState == null)
                 {

@@ -58,6 +58,11 @@ namespace FP3530
         private string _ip;
         private ushort _ipPort;
 
+        /// <summary>How many of the next opens the device leaves unanswered, as a hung library process does.</summary>
+        public static int UnansweredOpens;
+        /// <summary>The device is unplugged: closing the connection throws, as the COM call does.</summary>
+        public static bool Unplugged;
+
         public bool connected_ToDevice { get; private set; }
         public bool checkDeviceStatusOnCheckConnection => connected_ToDevice; // the simulated device always answers
 
@@ -117,12 +122,18 @@ namespace FP3530
                 return Fail(ErrorCodes.NotConnected, "Transport or address not configured");
             if (_transport == TTransportProtocol.TCPIP && _ipPort == 0)
                 return Fail(ErrorCodes.NotConnected, "TCP port 0");
+            if (UnansweredOpens > 0)
+            {
+                UnansweredOpens--;
+                return Fail(ErrorCodes.NotConnected, "The device does not answer");
+            }
             connected_ToDevice = true;
             return Ok();
         }
 
         public int CLOSE_CONNECTION()
         {
+            if (Unplugged) throw new COMException("The device does not answer");
             connected_ToDevice = false;
             return Ok();
         }

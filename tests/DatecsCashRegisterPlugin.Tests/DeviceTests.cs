@@ -96,6 +96,39 @@ namespace DatecsCashRegisterPlugin.Tests
         }
 
         [Fact]
+        public void StartFailsWhenTheComPortIsLeftEmpty()
+        {
+            var device = Factory.Create(Guid.NewGuid(), DeviceSettings("COM", s => Setting<DeviceNumberSetting>(s, "ComPortSetting").Value = null));
+
+            Assert.Throws<DeviceNotStartedException>(() => device.Start());
+        }
+
+        [Fact]
+        public void StartRetriesAnUnansweredOpenOverTheConfiguredConnection()
+        {
+            CFD_BGR.UnansweredOpens = 1;
+
+            Assert.Equal(State.Work, StartDevice().GetDeviceInfo().State);
+        }
+
+        [Fact]
+        public void StopRetriesClosingAnUnpluggedDeviceOnceAndLeavesItOffline()
+        {
+            var device = StartDevice();
+            CFD_BGR.Unplugged = true;
+            try
+            {
+                device.Stop();
+            }
+            finally
+            {
+                CFD_BGR.Unplugged = false;
+            }
+
+            Assert.Equal(State.Offline, device.GetDeviceInfo().State);
+        }
+
+        [Fact]
         public void SetupRestartsOnlyWhenAConnectionSettingChanged()
         {
             var device = StartDevice();

@@ -9,9 +9,11 @@ using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Properties;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.Exceptions;
+using FP3530;
 using Xunit;
 
 namespace DatecsCashRegisterPlugin.Tests
@@ -103,6 +105,14 @@ namespace DatecsCashRegisterPlugin.Tests
             Assert.Equal(20, new Storage().TryGetOrderEntityByOrderId(task.OrderId).InvoiceNumber);
             device.DoCheque(Invoice(Sale("Tea", 1, 2m)), View, new OperationDataContext(), Front);
             AssertRow(Paper(), "INVOICE No", "0000000021"); // the range runs to 30
+        }
+
+        [Fact]
+        public void InvoiceOpenFailsOnAPrinterThatIsNotConnected()
+        {
+            string all = "", fiscal = "";
+
+            Assert.NotEqual(0, ExecuteReceiptInvoice.Open(new CFD_BGR(), "1", "0000", "1", "I", "", ref all, ref fiscal));
         }
 
         [Fact]
@@ -209,6 +219,10 @@ namespace DatecsCashRegisterPlugin.Tests
             Assert.Equal(orderId, storage.TryGetOrderEntityByOrderId(storno.Id)?.OrderId);
             Assert.Equal(orderId, storage.TryGetOrderEntityByOrderId(stornoOfLinked.Id)?.OrderId);
             Assert.Null(storage.TryGetOrderEntityByOrderId(FrontOrder(null).Id));
+
+            storage.InsertOrDelete(Row(storno.Id, "DT000001-0001-0000003")); // added beside the storned order's row
+            Assert.Equal("DT000001-0001-0000002", storage.TryGetOrderEntityByOrderId(orderId)?.UNP);
+            Assert.Equal("DT000001-0001-0000003", storage.TryGetOrderEntityByOrderId(storno.Id)?.UNP);
         }
 
         [Fact]

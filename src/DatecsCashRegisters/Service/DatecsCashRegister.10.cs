@@ -127,6 +127,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 				PluginContext.Log.Error(exception.Message ?? "");
 				_state = State.Failed;
 				Stop();
+				throw new DeviceNotStartedException(Resource.ConnectionFailedString);
 			}
 		}
 		#endregion

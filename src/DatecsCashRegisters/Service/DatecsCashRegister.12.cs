@@ -21,7 +21,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         /// _errorCode without logging or Stop(). Close or open failures throw
         /// DeviceNotStartedException instead.
         /// </summary>
-        private bool OpenDevice()
+        private bool OpenDevice(bool retry = true)
         {
             PluginContext.Log.InfoFormat($"{MethodBase.GetCurrentMethod().Name} :: started");
 
@@ -91,16 +91,17 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             _errorCode = _fP.OPEN_CONNECTION();
             if (_errorCode != 0)// PORT_OK  0
             {
-                // Only one retry: the printer process is stopped and Init() runs before the second
-                // open attempt.
-                StopFiscalPrinterProcess();
-                Init();
-
-                _errorCode = _fP.OPEN_CONNECTION();
-                if (_errorCode != 0)// PORT_OK  0
+                // Only one retry: the printer process is stopped, Init() makes a fresh object and
+                // OpenDevice configures its transport before the second open attempt.
+                if (retry)
                 {
-                    connection = false;
+                    StopFiscalPrinterProcess();
+                    Init();
+
+                    return OpenDevice(false);
                 }
+
+                connection = false;
             }
 
             if (!connection)

@@ -59,9 +59,13 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                     $"{MethodBase.GetCurrentMethod()?.Name} :: ErrorEx code - {(int)_fP.LastErrorEx}, ErrorEx text - {_fP.LastErrorExText}");
                 PluginContext.Log.Error(e.Message);
 
-                // Mark the device Offline, then run Stop again to retry closing.
-                _state = State.Offline;
-                Stop();
+                // Mark the device Offline, then run Stop again to retry closing; a device already
+                // Offline is not retried, so a close that keeps failing ends here.
+                if (_state != State.Offline)
+                {
+                    _state = State.Offline;
+                    Stop();
+                }
             }
             catch (Exception e)
             {
@@ -73,8 +77,11 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                     $"{MethodBase.GetCurrentMethod()?.Name} :: ErrorEx code - {(int)_fP.LastErrorEx}, ErrorEx text - {_fP.LastErrorExText}");
                 PluginContext.Log.Error(e.Message);
 
-                _state = State.Offline;
-                Stop();
+                if (_state != State.Offline)
+                {
+                    _state = State.Offline;
+                    Stop();
+                }
             }
 
             PluginHelpers.Debug(PluginContext.Log, $"{MethodBase.GetCurrentMethod()?.Name} :: finished.");

@@ -108,7 +108,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
         }
         public static int CmdCommand(CFD_BGR myFP, int cmd, string inputValue, ref string outputValue)
         {
-            _log.StartMethod($"(\"_fP\", {{cmd}}, : {{inputValue}})");
+            _log.StartMethod($"(\"_fP\", {cmd}, : {inputValue})");
             int flag = 0;
             try
             {

@@ -23,7 +23,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
             {
                 if (!myFP.connected_ToDevice)
                 {
-                    return myFP.lastError_Code;
+                    return method;
                 }
 
                 if (myFP.set_InputParam_ByName("048_receipt_Invoice_Open", "OperatorNumber", operatorNumber) != 0)

@@ -120,7 +120,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
 
             if (chequeTask?.PrepaymentIds.Count > 0)
             {
-                _storage.InsertPaymentEntity(new PaymentEntity { PaymentId = chequeTask.PrepaymentIds?.FirstOrDefault() ?? Guid.Empty, OrderId = orderEntity.OrderId });
+                chequeTask.PrepaymentIds.ForEach(paymentId => _storage.InsertPaymentEntity(new PaymentEntity { PaymentId = paymentId, OrderId = orderEntity.OrderId }));
             }
 
             _storage.InsertOrDelete(orderEntity);
