@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Brarovo.Front.Api.Attributes;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project.Infrastructure;
 

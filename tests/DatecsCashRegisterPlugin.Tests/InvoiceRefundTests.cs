@@ -8,7 +8,7 @@ using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Properties;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages;
 using Brarovo.Front.Api.Devices;

@@ -6,7 +6,7 @@ using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Properties;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.Exceptions;
 using Xunit;
 

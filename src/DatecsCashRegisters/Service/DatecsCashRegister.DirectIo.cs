@@ -2,7 +2,7 @@ using Brarovo.Front.Api.Data.Device.Results;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Enums;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.UI;

@@ -11,7 +11,7 @@ using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Properties;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages;

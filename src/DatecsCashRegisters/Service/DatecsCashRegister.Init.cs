@@ -6,7 +6,7 @@ using System.Reflection;
 using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Device;
 using Brarovo.Front.Api.Data.Security;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.UI;
@@ -44,7 +44,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             {
                 _state = State.Failed;
                 PluginContext.Log.Error(MethodBase.GetCurrentMethod().Name + " ::", ex);
-                throw new Exceptions.DeviceException(Resourses.Resource.ResourceManager.GetString("COMObjectNotFoundString", CultureInfo.CurrentCulture));
+                throw new Exceptions.DeviceException(Resources.Resource.ResourceManager.GetString("COMObjectNotFoundString", CultureInfo.CurrentCulture));
             }
         }
     }

@@ -3,7 +3,7 @@ using Brarovo.Front.Api.Data.Device.Results;
 using Brarovo.Front.Api.Data.Device.Tasks;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages;

@@ -10,7 +10,7 @@ using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Models;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;

@@ -13,7 +13,7 @@ using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.Data.Terminal;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.Exceptions;

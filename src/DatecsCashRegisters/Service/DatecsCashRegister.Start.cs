@@ -7,7 +7,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
     using Brarovo.Front.Api.Data.Device;
     using Brarovo.Front.Api.Data.Device.Settings;
     using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
-    using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+    using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
     using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
     using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
     using Brarovo.Front.Api.Devices;

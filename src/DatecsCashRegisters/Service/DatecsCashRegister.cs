@@ -17,7 +17,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
     using DatecsCashRegisterPlugin.Interface;
     using DatecsCashRegisterPlugin.Service.DatecsExecuteCommands;
     using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
-    using Resourses;
+    using Resources;
     using UI;
     using Newtonsoft.Json;
 
@@ -204,12 +204,12 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
         internal static void InitInvoice(IViewManager viewManager)
         {
-            NumberInputDialogResult invoiceBeginingNumber = (NumberInputDialogResult) viewManager.ShowInputDialog(Resourses.Resource.EnterBeginningInvoiceNumber, InputDialogTypes.Number, null, null, null);
-            NumberInputDialogResult invoiceEndNumber = (NumberInputDialogResult) viewManager.ShowInputDialog(Resourses.Resource.EnterEndInvoiceNumber, InputDialogTypes.Number, null, null, null);
+            NumberInputDialogResult invoiceBeginingNumber = (NumberInputDialogResult) viewManager.ShowInputDialog(Resources.Resource.EnterBeginningInvoiceNumber, InputDialogTypes.Number, null, null, null);
+            NumberInputDialogResult invoiceEndNumber = (NumberInputDialogResult) viewManager.ShowInputDialog(Resources.Resource.EnterEndInvoiceNumber, InputDialogTypes.Number, null, null, null);
 
             if (invoiceBeginingNumber == null || invoiceEndNumber == null)
             {                 
-                PluginContext.Operations.AddNotificationMessage(Resourses.Resource.DatecsFiscalDriverPluginString, Resourses.Resource.ButtonTextCancel, null);
+                PluginContext.Operations.AddNotificationMessage(Resources.Resource.DatecsFiscalDriverPluginString, Resources.Resource.ButtonTextCancel, null);
                 return;
             }
 
@@ -225,11 +225,11 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
             if (_fP.lastError_Code == 0)
             {
-                PluginContext.Operations.AddNotificationMessage(Resourses.Resource.DatecsFiscalDriverPluginString, Resourses.Resource.ExecutedSuccessfullyString, null);
+                PluginContext.Operations.AddNotificationMessage(Resources.Resource.DatecsFiscalDriverPluginString, Resources.Resource.ExecutedSuccessfullyString, null);
             }
             else
             {
-                PluginContext.Operations.AddWarningMessage(Resourses.Resource.DatecsFiscalDriverPluginString, Resourses.Resource.ExecutedNotSuccessfullyString, null);
+                PluginContext.Operations.AddWarningMessage(Resources.Resource.DatecsFiscalDriverPluginString, Resources.Resource.ExecutedNotSuccessfullyString, null);
             }
         }
 
@@ -262,7 +262,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
                 ExecuteReceipt.ReceiptCancel(_fP);
 
-                throw new PaymentActionFailedException(Resourses.Resource.ResourceManager.GetString("CommandNotExecutedString"), false);
+                throw new PaymentActionFailedException(Resources.Resource.ResourceManager.GetString("CommandNotExecutedString"), false);
             }
         }
 
@@ -314,7 +314,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
             if (_state != Brarovo.Front.Api.Data.Device.State.Free)
             {
-                throw new DeviceNotStartedException(Resourses.Resource.ResourceManager.GetString("DeviceNotStartedString", CultureInfo.CurrentCulture));
+                throw new DeviceNotStartedException(Resources.Resource.ResourceManager.GetString("DeviceNotStartedString", CultureInfo.CurrentCulture));
             }
         }
 

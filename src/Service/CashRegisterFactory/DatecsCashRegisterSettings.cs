@@ -9,7 +9,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.CashRegisterFactory
     using Data.Device.Results;
     using Data.Device.Settings;
     using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
-    using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+    using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
     using Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project;
 
     using Enums;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Enums;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.UI;
 
 namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project

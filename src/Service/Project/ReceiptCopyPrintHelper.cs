@@ -3,7 +3,7 @@ using System.IO;
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 using Brarovo.Front.Api.Devices;
 using Brarovo.Front.Api.UI;
 
@@ -21,7 +21,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
             _settings = settings;
             _pluginContext = pluginContext;
 
-            using (var stream = GetType().Assembly.GetManifestResourceStream("Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses.PrintReceiptCopyIcon.png"))
+            using (var stream = GetType().Assembly.GetManifestResourceStream("Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources.PrintReceiptCopyIcon.png"))
             using (var memory = new MemoryStream())
             {
                 stream?.CopyTo(memory);

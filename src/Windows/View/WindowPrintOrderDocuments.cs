@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service;
-using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses;
+using Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources;
 
 namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Windows.View
 {

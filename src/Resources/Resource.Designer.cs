@@ -1,4 +1,4 @@
-namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses {
+namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Brarovo.Front.Api.DatecsCashRegisterPlugin.Resourses.Resource", typeof(Resource).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Brarovo.Front.Api.DatecsCashRegisterPlugin.Resources.Resource", typeof(Resource).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
