@@ -57,17 +57,17 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions
         {
             var subStrings = new List<string>();
 
-            foreach (var intercostal in strings)
+            foreach (var text in strings)
             {
-                if (intercostal.Length > MAX_LENGHT_STRING)
+                if (text.Length > MAX_LENGHT_STRING)
                 {
-                    SplitWord(intercostal, false, out string crutch1, out string crutch2);
-                    subStrings.Add(crutch1);
-                    subStrings.Add(crutch2);
+                    SplitWord(text, false, out string firstPart, out string secondPart);
+                    subStrings.Add(firstPart);
+                    subStrings.Add(secondPart);
                 }
                 else
                 {
-                    subStrings.Add(intercostal);
+                    subStrings.Add(text);
                 }
             }
             strings = subStrings;

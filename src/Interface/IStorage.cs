@@ -8,11 +8,11 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Interface
     /// </summary>
     internal interface IStorage
     {
-        void InsertOrDelete(OrderEntity orderState);
+        void InsertOrReplace(OrderEntity orderState);
 
         void InsertPaymentEntity(PaymentEntity paymentEntity);
 
-        void UpdateGuid(Guid orderId, Guid PastOrderId);
+        void UpdateGuid(Guid orderId, Guid pastOrderId);
 
         OrderEntity TryGetOrderEntityByOrderId(Guid? orderId);
     }

@@ -6,10 +6,10 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Models
     internal class OrderExternalDataValue
     {
 
-        public OrderExternalDataValue(string fiscalReceiptCount, string uNP)
+        public OrderExternalDataValue(string fiscalReceiptCount, string unp)
         {
             FiscalReceiptCount = fiscalReceiptCount;
-            UNP = uNP;
+            UNP = unp;
         }
 
         /// <summary>

@@ -84,13 +84,13 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
         /// Осуществляет вставку или замену объекта OrderEntity в базе данных.
         /// </summary>
         /// <param name="order">Объект OrderEntity для вставки или замены.</param>
-        public void InsertOrDelete(OrderEntity order)
+        public void InsertOrReplace(OrderEntity order)
         {
             ExecuteDatabaseOperation(() =>
             {
                 // Only the row stored under the same OrderId is replaced; the row of an order that
                 // this one refunds or stornos stays.
-                var orderState = TryGetOrderStateBeStornedOrderId(order.OrderId);
+                var orderState = TryGetOrderStateByStornedOrderId(order.OrderId);
 
                 if (orderState == null)
                 {
@@ -123,14 +123,14 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
         /// Обновляет идентификатор записи в базе данных на основе указанных идентификаторов заказа и прошлого заказа.
         /// </summary>
         /// <param name="orderId">Новый идентификатор заказа.</param>
-        /// <param name="PastOrderId">Идентификатор прошлого заказа.</param>
-        internal void UpdateGuid(Guid orderId, Guid PastOrderId)
+        /// <param name="pastOrderId">Идентификатор прошлого заказа.</param>
+        internal void UpdateGuid(Guid orderId, Guid pastOrderId)
         {
             ExecuteDatabaseOperation(() =>
             {
-                // PastOrderId is resolved the same way as in GetDataContext. Only the secondary Id
+                // pastOrderId is resolved the same way as in TryGetOrderEntity. Only the secondary Id
                 // column is overwritten, and the OrderId key stays as it was.
-                var orderState = GetDataContext(PastOrderId);
+                var orderState = TryGetOrderEntity(pastOrderId);
                 if (orderState != null)
                 {
                     orderState.Id = orderId;
@@ -149,7 +149,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
         /// </summary>
         /// <param name="stornedOrderId">Идентификатор отмененного заказа.</param>
         /// <returns>Объект OrderEntity с информацией о состоянии заказа в базе данных.</returns>
-        internal OrderEntity TryGetOrderStateBeStornedOrderId(Guid? stornedOrderId) => ExecuteDatabaseOperation(()
+        internal OrderEntity TryGetOrderStateByStornedOrderId(Guid? stornedOrderId) => ExecuteDatabaseOperation(()
             => Orders.FirstOrDefault(item => item.OrderId == stornedOrderId));
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
         /// </summary>
         /// <param name="orderId">Идентификатор заказа.</param>
         /// <returns>Объект OrderEntity с информацией о состоянии заказа в базе данных.</returns>
-        internal OrderEntity GetDataContext(Guid? orderId) => ExecuteDatabaseOperation(() =>
+        internal OrderEntity TryGetOrderEntity(Guid? orderId) => ExecuteDatabaseOperation(() =>
                                   {
                                       // Either column may match, so callers can pass the primary
                                       // OrderId or the linked Id.
@@ -169,9 +169,9 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
                                           // looks for the stored row of the order named by its
                                           // StornedOrderId. Reaching this branch requires orderId
                                           // to be non-null.
-                                          var order_true = PluginContext.Operations.TryGetOrderById(orderId.Value);
-                                          order = Orders.FirstOrDefault(item => item.Id == order_true.StornedOrderId 
-                                                                            || item.OrderId == order_true.StornedOrderId);
+                                          var frontOrder = PluginContext.Operations.TryGetOrderById(orderId.Value);
+                                          order = Orders.FirstOrDefault(item => item.Id == frontOrder.StornedOrderId 
+                                                                            || item.OrderId == frontOrder.StornedOrderId);
                                       }
 
                                       return order;

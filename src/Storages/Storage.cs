@@ -95,13 +95,13 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
         }
 
 
-        public void InsertOrDelete(OrderEntity orderState)
+        public void InsertOrReplace(OrderEntity orderState)
         {
             // Every public call opens its own context and connection and disposes them at the end,
             // so no tracked entities carry over between calls.
             using (var dataContext = GetDataContext())
             {
-                dataContext.InsertOrDelete(orderState);
+                dataContext.InsertOrReplace(orderState);
             }
         }
 
@@ -120,13 +120,13 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
         /// Обновляет производный идентификатор заказа в базе данных.
         /// </summary>
         /// <param name="orderId">Идентификатор заказа.</param>
-        /// <param name="PastOrderId">Идентификатор прошлого заказа.</param>
-        public void UpdateGuid(Guid orderId, Guid PastOrderId)
+        /// <param name="pastOrderId">Идентификатор прошлого заказа.</param>
+        public void UpdateGuid(Guid orderId, Guid pastOrderId)
         {
             _log.StartMethod();
             using (var dataContext = GetDataContext(new SqlCeConnection(_connectionString)))
             {
-                dataContext.UpdateGuid(orderId, PastOrderId);
+                dataContext.UpdateGuid(orderId, pastOrderId);
             }
             _log.FinishMethod();
         }
@@ -143,7 +143,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Storages
             OrderEntity result;
             using (var dataContext = GetDataContext(new SqlCeConnection(_connectionString)))
             {
-                result = dataContext.GetDataContext(orderId);
+                result = dataContext.TryGetOrderEntity(orderId);
             }
             _log.FinishMethod("result is", result);
 

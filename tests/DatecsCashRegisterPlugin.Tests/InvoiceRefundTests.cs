@@ -205,8 +205,8 @@ namespace DatecsCashRegisterPlugin.Tests
         {
             var storage = new Storage();
             var orderId = FrontOrder(null).Id;
-            storage.InsertOrDelete(Row(orderId, "DT000001-0001-0000001"));
-            storage.InsertOrDelete(Row(orderId, "DT000001-0001-0000002")); // saved again: replaced
+            storage.InsertOrReplace(Row(orderId, "DT000001-0001-0000001"));
+            storage.InsertOrReplace(Row(orderId, "DT000001-0001-0000002")); // saved again: replaced
 
             Assert.Equal("DT000001-0001-0000002", storage.TryGetOrderEntityByOrderId(orderId).UNP);
 
@@ -220,7 +220,7 @@ namespace DatecsCashRegisterPlugin.Tests
             Assert.Equal(orderId, storage.TryGetOrderEntityByOrderId(stornoOfLinked.Id)?.OrderId);
             Assert.Null(storage.TryGetOrderEntityByOrderId(FrontOrder(null).Id));
 
-            storage.InsertOrDelete(Row(storno.Id, "DT000001-0001-0000003")); // added beside the storned order's row
+            storage.InsertOrReplace(Row(storno.Id, "DT000001-0001-0000003")); // added beside the storned order's row
             Assert.Equal("DT000001-0001-0000002", storage.TryGetOrderEntityByOrderId(orderId)?.UNP);
             Assert.Equal("DT000001-0001-0000003", storage.TryGetOrderEntityByOrderId(storno.Id)?.UNP);
         }

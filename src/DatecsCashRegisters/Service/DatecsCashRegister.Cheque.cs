@@ -86,7 +86,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 				return GetCashRegisterData();
 			CheckStarted();
 			_log.Debug(chequeTask);
-			SalesHelper.InitializeFields(ref _fiscalReceiptCount, ref _uNP);
+			SalesHelper.InitializeFields(ref _fiscalReceiptCount, ref _unp);
 			if (IsChequeOperationSuccessful(chequeTask, context))
 				return GetCashRegisterData();
 			if (SalesHelper.IsRefund(chequeTask))

@@ -40,7 +40,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             PrintClientInfo(chequeTask, false);
 
             EndFiscalOperation();
-            SalesHelper.SaveOrderEntity(_fP, chequeTask, _storage, _fiscalReceiptCount, _uNP);
+            SalesHelper.SaveOrderEntity(_fP, chequeTask, _storage, _fiscalReceiptCount, _unp);
             _log.FinishMethod();
             return GetCashRegisterData((int)_fP.GlobalCounter);
         }
@@ -53,7 +53,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             string EIK;
             string customerAddress;
             _log.StartMethod($"isRefund is {isRefund}");
-            var EILType = '^'.ToString();
+            var EIKType = '^'.ToString();
             var sellerName = chequeTask.CashierName;
             if (isRefund)
             {
@@ -74,7 +74,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                 clientName = chequeTask?.CustomerDetailsInfo?.Name?.SubStrMaxLength() ?? string.Empty;
             }
 
-            FiscalCommand(() => ExecuteReceiptInvoice.PrintClientInfo(_fP, EILType, EIK, sellerName, receiverName,
+            FiscalCommand(() => ExecuteReceiptInvoice.PrintClientInfo(_fP, EIKType, EIK, sellerName, receiverName,
                 clientName, taxNo, customerAddress));
             _log.FinishMethod();
         }
@@ -91,7 +91,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                 FiscalCommand(() => ExecuteReceiptInvoice.Open(_fP, operatorNumber, OPERATOR_PASSWORD, tillNumber, "I",
                     UNP, ref allReceiptCount, ref fiscalReceiptCount));
                 _fiscalReceiptCount = fiscalReceiptCount;
-                _uNP = UNP;
+                _unp = UNP;
             }
             catch (Exception e)
             {

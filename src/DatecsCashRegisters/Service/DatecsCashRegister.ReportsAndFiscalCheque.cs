@@ -67,7 +67,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             var printingTextLines = PrintHelpers.GetFooterWithPrepayments(chequeTask);
             AddTextInCheque(printingTextLines);
             EndFiscalOperation();
-            SalesHelper.SaveOrderEntity(_fP, chequeTask, _storage, _fiscalReceiptCount, _uNP);
+            SalesHelper.SaveOrderEntity(_fP, chequeTask, _storage, _fiscalReceiptCount, _unp);
             _log.FinishMethod();
             return GetCashRegisterData((int)_fP.GlobalCounter);
         }
@@ -83,7 +83,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                 InitOpenReceipt(out string operatorNumber, out string tillNumber, out string UNP);
                 FiscalCommand((() => ExecuteReceiptFiscal.ReceiptOpen(_fP, operatorNumber, OPERATOR_PASSWORD, tillNumber, UNP, ref allReceiptCount, ref fiscalReceiptCount)));
                 _fiscalReceiptCount = fiscalReceiptCount;
-                _uNP = UNP;
+                _unp = UNP;
             }
             catch (DeviceException ex)
             {

@@ -62,9 +62,9 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             return VerifierState.DeserializeState(operationDataContext.GetCustomData());
         }
 
-        private void ProceedSales(ChequeTask chequeTask, bool IsPaymentTypeFastReplacement)
+        private void ProceedSales(ChequeTask chequeTask, bool isPaymentTypeFastReplacement)
         {
-            _log.StartMethod($"IsPaymentTypeFastReplacement is {IsPaymentTypeFastReplacement}");
+            _log.StartMethod($"IsPaymentTypeFastReplacement is {isPaymentTypeFastReplacement}");
             try
             {
                 if (_cashRegisterInfo.PrintOrderNumber && !string.IsNullOrEmpty(chequeTask.TableNumberLocalized))
@@ -77,11 +77,11 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
                 if (_datecsCashRegisterSettings.FullChequeSetting.Value)
                 {
-                    ProceedSalesDetailed(chequeTask, IsPaymentTypeFastReplacement);
+                    ProceedSalesDetailed(chequeTask, isPaymentTypeFastReplacement);
                 }
                 else
                 {
-                    ProceedSalesSummary(chequeTask, IsPaymentTypeFastReplacement);
+                    ProceedSalesSummary(chequeTask, isPaymentTypeFastReplacement);
                 }
             }
             catch (Exception ex)
@@ -93,11 +93,11 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             _log.FinishMethod();
         }
 
-        private void ProceedSalesDetailed(ChequeTask chequeTask, bool IsPaymentTypeFastReplacement)
+        private void ProceedSalesDetailed(ChequeTask chequeTask, bool isPaymentTypeFastReplacement)
         {
             if (chequeTask.PrepaymentIds.Count > 0)
             {
-                ProceedSalesSummary(chequeTask, IsPaymentTypeFastReplacement);
+                ProceedSalesSummary(chequeTask, isPaymentTypeFastReplacement);
                 return;
             }
 
@@ -149,7 +149,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             _log.FinishMethod();
         }
 
-        private void ProceedSalesSummary(ChequeTask chequeTask, bool IsPaymentTypeFastReplacement)
+        private void ProceedSalesSummary(ChequeTask chequeTask, bool isPaymentTypeFastReplacement)
         {
             _log.StartMethod();
             var prepaymentSum = chequeTask.PrepaymentSum;
@@ -163,7 +163,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             foreach (var sale in orderedSales)
             {
                 _log.DebugInfo("sale", sale);
-                if (!SalesValidator.ValidateSale(sale, IsPaymentTypeFastReplacement))
+                if (!SalesValidator.ValidateSale(sale, isPaymentTypeFastReplacement))
                 {
                     PluginHelpers.Debug(PluginContext.Log, string.Format("{0} {1} ({2}):: TaxId not configured for position {3}", System.Reflection.MethodBase.GetCurrentMethod().Name, DeviceId, DeviceName, sale.Name));
                     ExecuteReceipt.ReceiptCancel(_fP);

@@ -169,7 +169,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         /// </summary>
         private string _fiscalReceiptCount;
 
-        private string _uNP;
+        private string _unp;
 
         private ICashRegisterInfo _cashRegisterInfo;
 

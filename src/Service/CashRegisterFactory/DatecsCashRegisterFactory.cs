@@ -16,13 +16,13 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.CashRegisterFactory
 
 
         private IServiceProvider                    _serviceProvider;
-        private IDatecsCashRegisterSettings         _datecsCashRegister;
+        private IDatecsCashRegisterSettings         _datecsCashRegisterSettings;
 
-        public DatecsCashRegisterFactory(IServiceProvider serviceProvider, IDatecsCashRegisterSettings datecsCashRegister)
+        public DatecsCashRegisterFactory(IServiceProvider serviceProvider, IDatecsCashRegisterSettings datecsCashRegisterSettings)
         {
             _serviceProvider = serviceProvider;
-            _datecsCashRegister = datecsCashRegister;
-            DefaultDeviceSettings = _datecsCashRegister.GetDefaultDeviceSettings();
+            _datecsCashRegisterSettings = datecsCashRegisterSettings;
+            DefaultDeviceSettings = _datecsCashRegisterSettings.GetDefaultDeviceSettings();
         }
 
         public ICashRegister Create(Guid deviceId, Data.Device.Settings.CashRegisterSettings settings)
@@ -30,8 +30,8 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.CashRegisterFactory
             if (settings == null)
                 throw new ArgumentNullException(nameof(settings));
 
-            _datecsCashRegister.Update(settings);
-            _datecsCashRegister.UpdateDeviceId(deviceId);
+            _datecsCashRegisterSettings.Update(settings);
+            _datecsCashRegisterSettings.UpdateDeviceId(deviceId);
             return new DatecsCashRegister(deviceId, _serviceProvider);
         }
     }

@@ -9,7 +9,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
     internal class ExecuteReceipt : BaseExecuteReceipt
     {
         public static int ReceiptSubtotal(CFD_BGR myFP, string toPrint, string toDisplay, ref string subtotal,
-            ref string sSumTaxGroupA, ref string sumTaxGroupB, ref string sumTaxGroupC, ref string sumTaxGroupD,
+            ref string sumTaxGroupA, ref string sumTaxGroupB, ref string sumTaxGroupC, ref string sumTaxGroupD,
             ref string sumTaxGroupE, ref string sumTaxGroupF, ref string sumTaxGroupG, ref string sumTaxGroupH)
         {
             var result = -1;
@@ -42,7 +42,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                 { return myFP.lastError_Code; }
 
                 if (myFP.get_OutputParam_ByName("051_receipt_Subtotal", "SumTaxGroupA",
-                        ref sSumTaxGroupA) != 0)
+                        ref sumTaxGroupA) != 0)
                 { return myFP.lastError_Code; }
 
                 if (myFP.get_OutputParam_ByName("051_receipt_Subtotal", "SumTaxGroupB",

@@ -66,13 +66,13 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
         /// <summary>
         /// Получить номер платежного документа.
         /// </summary>
-        public static string GetUNP(FP3530.CFD_BGR _fP, int lastNumberCheck, string operatorNumber)
+        public static string GetUNP(FP3530.CFD_BGR myFP, int lastNumberCheck, string operatorNumber)
         {
             _log.StartMethod();
 
             lastNumberCheck++; // increasing number for new check
 
-            var result = $"{_fP.device_Number_Serial}-{operatorNumber.PadLeft(4, '0')}-{lastNumberCheck.ToString().PadLeft(7, '0')}";
+            var result = $"{myFP.device_Number_Serial}-{operatorNumber.PadLeft(4, '0')}-{lastNumberCheck.ToString().PadLeft(7, '0')}";
 
             _log.FinishMethod("result is", result);
 
@@ -82,22 +82,22 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
         /// <summary>
         /// Инициализировать необходимые для печати данные.
         /// </summary>
-        public static void InitializeFields(ref string _fiscalReceiptCount, ref string _uNP)
+        public static void InitializeFields(ref string fiscalReceiptCount, ref string unp)
         {
-            _fiscalReceiptCount = String.Empty;
-            _uNP = String.Empty;
+            fiscalReceiptCount = String.Empty;
+            unp = String.Empty;
         }
 
         /// <summary>
         /// Сохранение платежного документа.
         /// </summary>
-        public static void SaveOrderEntity(FP3530.CFD_BGR _fP, Brarovo.Front.Api.Data.Device.Tasks.ChequeTask chequeTask, IStorage _storage, string _fiscalReceiptCount, string _uNP)
+        public static void SaveOrderEntity(FP3530.CFD_BGR myFP, Brarovo.Front.Api.Data.Device.Tasks.ChequeTask chequeTask, IStorage storage, string fiscalReceiptCount, string unp)
         {
             var orderNumber = NO_INVOICE_NUMBER;
             if (IsInvoice(chequeTask))
             {
                 var output = "";
-                ExecuteCommands.GetCurrentInfo(_fP, ref output);
+                ExecuteCommands.GetCurrentInfo(myFP, ref output);
                 orderNumber = TryGetLastChequeNumber(output);
                 // To avoid increment on next save order
                 orderNumber--;
@@ -106,8 +106,8 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
             var orderEntity = new OrderEntity
             {
                 OrderId = chequeTask.OrderId,
-                FiscalReceiptCount = _fiscalReceiptCount,
-                UNP = _uNP,
+                FiscalReceiptCount = fiscalReceiptCount,
+                UNP = unp,
                 OrderNumber = chequeTask.OrderNumber,
                 IsInvoice = IsInvoice(chequeTask),
                 AddressInvoice = GetCustomerAddress(chequeTask.CustomerDetailsInfo),
@@ -120,10 +120,10 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
 
             if (chequeTask?.PrepaymentIds.Count > 0)
             {
-                chequeTask.PrepaymentIds.ForEach(paymentId => _storage.InsertPaymentEntity(new PaymentEntity { PaymentId = paymentId, OrderId = orderEntity.OrderId }));
+                chequeTask.PrepaymentIds.ForEach(paymentId => storage.InsertPaymentEntity(new PaymentEntity { PaymentId = paymentId, OrderId = orderEntity.OrderId }));
             }
 
-            _storage.InsertOrDelete(orderEntity);
+            storage.InsertOrReplace(orderEntity);
         }
 
         public static int TryGetLastChequeNumber(string output)

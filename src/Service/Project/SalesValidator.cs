@@ -91,11 +91,11 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
             var cashSum = DatecsCashRegister.GetCashSum();
             // и сумму выдачи - обязательства кассы перед плательщиком
             // для фискальной кассы гарантированный чек - для возврата требуется сумма и безналичных платежей
-            var cardSum = chequeTask.CashPayment + chequeTask.CardPayments.Sum(x => x.Sum);
+            var payoutSum = chequeTask.CashPayment + chequeTask.CardPayments.Sum(x => x.Sum);
             // если достаточно наличности в кассе
             // чтобы выдать сумму обязательства кассы перед плательщиком
             // то возвращается верный результат проверки
-            var result = cashSum >= cardSum;
+            var result = cashSum >= payoutSum;
             _log.FinishMethod("result is", result);
             return result;
         }
@@ -104,10 +104,10 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
         /// Валидация продажи.
         /// </summary>
         /// <param name="sale">Продажи.</param>
-        /// <param name="IsPaymentTypeFastReplacement">Типы оплат.</param>
-        public static bool ValidateSale(ChequeSale sale, bool IsPaymentTypeFastReplacement)
+        /// <param name="isPaymentTypeFastReplacement">Типы оплат.</param>
+        public static bool ValidateSale(ChequeSale sale, bool isPaymentTypeFastReplacement)
         {
-            if (!ValidateSaleSum(sale) || !ValidateSalePrice(sale) || (!ValidateTax(sale) & IsPaymentTypeFastReplacement))
+            if (!ValidateSaleSum(sale) || !ValidateSalePrice(sale) || (!ValidateTax(sale) & isPaymentTypeFastReplacement))
             {
                 return false;
             }

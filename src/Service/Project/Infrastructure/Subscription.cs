@@ -41,7 +41,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project.Infrastruct
             _subscriptions.Push(_pluginContext.Operations.RegisterChequeTaskProcessor(_chequeTaskProcessor));
             _subscriptions.Push(_pluginContext.Operations.RegisterCashRegisterFactory(_cashRegisterFactory));
 
-            _subscriptions.Push(_pluginContext.NotificationService.CurrentCultureChanged.Subscribe(xc => InitLocalization(xc.New, xc.NewUi)));
+            _subscriptions.Push(_pluginContext.NotificationService.CurrentCultureChanged.Subscribe(change => InitLocalization(change.New, change.NewUi)));
 
             _subscriptions.Push(_pluginContext.Operations.AddButtonToClosedOrderScreen(Resource.PrintCopyButtonName, x => _receiptCopyPrintHelper.PrintClosedOrderReceiptCopy(x.ViewManager, x.Order, x.OriginalCashRegister), _receiptCopyPrintHelper.PrintReceiptCopyIcon));
             _subscriptions.Push(_pluginContext.Operations.AddButtonToPastOrderScreen(Resource.PrintCopyButtonName, x => _receiptCopyPrintHelper.PrintPastOrderReceiptCopy(x.ViewManager, x.Order), _receiptCopyPrintHelper.PrintReceiptCopyIcon));
