@@ -11,16 +11,16 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions
         /// <summary>
         /// Максимальная длина строки
         /// </summary>
-        internal const int MAX_LENGHT_STRING = 26;
+        internal const int MAX_LENGTH_STRING = 26;
 
         /// <summary>
         /// Обрезает строку
         /// </summary>
         internal static string SubStrMaxLength(this string str)
         {
-            if (str?.Length > MAX_LENGHT_STRING)
+            if (str?.Length > MAX_LENGTH_STRING)
             {
-                return str.Substring(0, MAX_LENGHT_STRING);
+                return str.Substring(0, MAX_LENGTH_STRING);
             }
             return str;
         }
@@ -36,18 +36,18 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions
             firstWord = word;
             secondWord = string.Empty;
 
-            if (firstWord.Length <= MAX_LENGHT_STRING)
+            if (firstWord.Length <= MAX_LENGTH_STRING)
             {
                 return;
             }
 
-            var subFirstIndex = word.Length - MAX_LENGHT_STRING;
-            if (subFirstIndex > MAX_LENGHT_STRING & limitSecondWordLength)
+            var subFirstIndex = word.Length - MAX_LENGTH_STRING;
+            if (subFirstIndex > MAX_LENGTH_STRING & limitSecondWordLength)
             {
-                subFirstIndex = MAX_LENGHT_STRING;
+                subFirstIndex = MAX_LENGTH_STRING;
             }
-            firstWord = word.Substring(0, MAX_LENGHT_STRING);
-            secondWord = word.Substring(MAX_LENGHT_STRING, subFirstIndex);
+            firstWord = word.Substring(0, MAX_LENGTH_STRING);
+            secondWord = word.Substring(MAX_LENGTH_STRING, subFirstIndex);
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions
 
             foreach (var text in strings)
             {
-                if (text.Length > MAX_LENGHT_STRING)
+                if (text.Length > MAX_LENGTH_STRING)
                 {
                     SplitWord(text, false, out string firstPart, out string secondPart);
                     subStrings.Add(firstPart);
@@ -71,7 +71,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Extensions
                 }
             }
             strings = subStrings;
-            if (strings.Any(x => x.Length > MAX_LENGHT_STRING))
+            if (strings.Any(x => x.Length > MAX_LENGTH_STRING))
             {
                 strings = Substring(strings);
             }

@@ -88,7 +88,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             {
                 _fP.open_InvoiceReceipt();
                 InitOpenReceipt(out var operatorNumber, out var tillNumber, out var UNP);
-                FiscalCommand(() => ExecuteReceiptInvoice.Open(_fP, operatorNumber, OPERATOR_PASSWORD, tillNumber, "I",
+                FiscalCommand(() => ExecuteReceiptInvoice.Open(_fP, operatorNumber, OPERATOR_PASSWORD, tillNumber, EXTENDED_INVOICE_RECEIPT,
                     UNP, ref allReceiptCount, ref fiscalReceiptCount));
                 _fiscalReceiptCount = fiscalReceiptCount;
                 _unp = UNP;

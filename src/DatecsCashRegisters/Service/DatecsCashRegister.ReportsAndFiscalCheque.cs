@@ -31,7 +31,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             PluginContext.Log.InfoFormat("Device: '{0} ({1})'. PayOut.", DeviceName, _deviceId);
             var output = string.Empty;
             var sum = "-" + SalesHelper.DecimalToFormattedStrings(task.Sum, "F2");
-            FiscalCommand(()=> ExecuteCommands.CmdCommand(_fP, COMMAND_CHASH_IN_CASH_OUT, sum, ref output));
+            FiscalCommand(()=> ExecuteCommands.CmdCommand(_fP, COMMAND_CASH_IN_CASH_OUT, sum, ref output));
             PluginHelpers.Debug(PluginContext.Log, string.Format("{0} {1} :: finished. : cash : {2}. outputValue : {3}", MethodBase.GetCurrentMethod().Name, task.Sum, sum, output));
             return GetCashRegisterData();
         }
@@ -41,7 +41,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             PluginHelpers.Debug(PluginContext.Log, MethodBase.GetCurrentMethod().Name + " :: started.");
             string errorCode = string.Empty;
             CheckStarted();
-            FiscalCommand(() => ExecuteCommands.CmdCommand(_fP, CMD_Z_X_REPORT, "2", ref errorCode));
+            FiscalCommand(() => ExecuteCommands.CmdCommand(_fP, CMD_Z_X_REPORT, X_REPORT, ref errorCode));
             PluginContext.Log.InfoFormat("Device: '{0} ({1})'. X-Report printed.", DeviceName, _deviceId);
             PluginHelpers.Debug(PluginContext.Log, MethodBase.GetCurrentMethod().Name + " :: finished.");
             return GetCashRegisterData();
@@ -52,7 +52,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             PluginHelpers.Debug(PluginContext.Log, MethodBase.GetCurrentMethod().Name + " :: started.");
             CheckStarted();
             string errorCode = string.Empty;
-            FiscalCommand(() => ExecuteCommands.CmdCommand(_fP, CMD_Z_X_REPORT, "0", ref errorCode));
+            FiscalCommand(() => ExecuteCommands.CmdCommand(_fP, CMD_Z_X_REPORT, PRINT_Z_REPORT, ref errorCode));
             PluginContext.Log.InfoFormat("Device: {0} ({1}). Z-Report printed.", DeviceName, _deviceId);
             PluginHelpers.Debug(PluginContext.Log, MethodBase.GetCurrentMethod().Name + " :: finished. errorCode : " + errorCode);
             return GetCashRegisterData();

@@ -170,7 +170,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                     throw new PaymentActionFailedException(Resource.UnknownTaxRateString, false);
                 }
 
-                var taxGroup = PluginTaxHelpers.GetTaxGroup(chequeTask, "Б", sale);
+                var taxGroup = PluginTaxHelpers.GetTaxGroup(chequeTask, PARTIAL_PAYMENT_VAT_DEFAULT, sale);
 
                 var singlePrice = SalesHelper.DecimalToFormattedStrings(sale.Price, "F2");
                 var quantity = SalesHelper.DecimalToFormattedStrings(sale.Amount, "F3");

@@ -97,7 +97,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         {
             PluginLog.StartMethod(_log, $@"Print data is:", strings);
 
-            if (strings.Any(x => x.Length > 26))
+            if (strings.Any(x => x.Length > SubStringExtensions.MAX_LENGTH_STRING))
             {
                 strings = strings.Substring();
             }
@@ -155,7 +155,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             var cash = SalesHelper.DecimalToFormattedStrings(task.Sum, "F2");
 
             FiscalCommand(() =>
-                DatecsExecuteCommands.ExecuteCommands.CmdCommand(_fP, COMMAND_CHASH_IN_CASH_OUT, cash, ref outputValue)
+                DatecsExecuteCommands.ExecuteCommands.CmdCommand(_fP, COMMAND_CASH_IN_CASH_OUT, cash, ref outputValue)
             );
 
             PluginContext.Log.InfoFormat("Device: '{0} ({1})'. PayIn.", DeviceName, _deviceId);

@@ -33,10 +33,10 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         private const string OPEN_TRANSACTION = "1";
 
         // TransactionStatus - Проверяем открыт чек или нет
-        private const string STATUS_OF_THE_BIL = "T";
+        private const string STATUS_OF_THE_BILL = "T";
 
         // Дубликат чека  
-        private const string RECEIPT_DUBLICATE = "1";
+        private const string RECEIPT_DUPLICATE = "1";
 
         // Номер последнего чека - 00000008
         private const string GET_LAST_NUMBER_CHECK = "";
@@ -51,10 +51,10 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         private const string _progID = "FP3530.CFD_BGR";
 
         // SalesPOShift - X отчет
-        private const string X_REPORNT = "2";
+        private const string X_REPORT = "2";
 
         // SalesPOShift - Z отчет
-        private const string PRINT_Z_REPORNT = "0";
+        private const string PRINT_Z_REPORT = "0";
 
         // OptionsMSecPulse - Параметры на импулса на отворачане на касовото чекмедже от програмиста 
         // Датекс касовите чекмеджета използват импулс от типа н.о (ступ 50 ms) сиграл от регистрарата за отвариане се използват тези параметри
@@ -100,7 +100,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         /// <summary>
         /// Номер команды дубликата чека
         /// </summary>
-        private const int CMD_DUBLICATE_RECEIPT = 109;
+        private const int CMD_DUPLICATE_RECEIPT = 109;
 
         /// <summary>
         /// Номер команды ресет памяти
@@ -115,7 +115,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         /// <summary>
         /// Команда внесения/выравнивания средств
         /// </summary>
-        private const int COMMAND_CHASH_IN_CASH_OUT = 70;
+        private const int COMMAND_CASH_IN_CASH_OUT = 70;
 
         private static Guid _deviceId;
 
@@ -204,10 +204,10 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
         internal static void InitInvoice(IViewManager viewManager)
         {
-            NumberInputDialogResult invoiceBeginingNumber = (NumberInputDialogResult) viewManager.ShowInputDialog(Resources.Resource.EnterBeginningInvoiceNumber, InputDialogTypes.Number, null, null, null);
+            NumberInputDialogResult invoiceBeginningNumber = (NumberInputDialogResult) viewManager.ShowInputDialog(Resources.Resource.EnterBeginningInvoiceNumber, InputDialogTypes.Number, null, null, null);
             NumberInputDialogResult invoiceEndNumber = (NumberInputDialogResult) viewManager.ShowInputDialog(Resources.Resource.EnterEndInvoiceNumber, InputDialogTypes.Number, null, null, null);
 
-            if (invoiceBeginingNumber == null || invoiceEndNumber == null)
+            if (invoiceBeginningNumber == null || invoiceEndNumber == null)
             {                 
                 PluginContext.Operations.AddNotificationMessage(Resources.Resource.DatecsFiscalDriverPluginString, Resources.Resource.ButtonTextCancel, null);
                 return;
@@ -215,7 +215,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
             var outputValue = string.Empty;
 
-            var openNumberinvoice = invoiceBeginingNumber.Number.ToString();
+            var openNumberinvoice = invoiceBeginningNumber.Number.ToString();
             var closeNumberinvoice = invoiceEndNumber.Number.ToString();
             var invoiceRange = openNumberinvoice + "," + closeNumberinvoice;
 
@@ -237,7 +237,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         {
             var outputValue = string.Empty;
 
-            FiscalCommand(() => ExecuteCommands.CmdCommand(_fP, CMD_DUBLICATE_RECEIPT, RECEIPT_DUBLICATE, ref outputValue));
+            FiscalCommand(() => ExecuteCommands.CmdCommand(_fP, CMD_DUPLICATE_RECEIPT, RECEIPT_DUPLICATE, ref outputValue));
         }
 
         internal static void PrintDiagnosticInformation()
@@ -303,7 +303,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             var amount = "";
             var tender = "";
 
-            FiscalCommand(() => ExecuteCommands.TransactionStatus(_fP, STATUS_OF_THE_BIL, ref open, ref items, ref amount, ref tender));
+            FiscalCommand(() => ExecuteCommands.TransactionStatus(_fP, STATUS_OF_THE_BILL, ref open, ref items, ref amount, ref tender));
 
             // ReceiptCancel - Операция Аннулирование
             if (open == "1")
