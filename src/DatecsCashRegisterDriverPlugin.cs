@@ -19,7 +19,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin
             {
                 // The container goes into _subscriptions as soon as it is built. Dispose then
                 // releases it even if a later start-up step throws.
-                var container = new DependencyInjection(); _subscriptions.Add(container);
+                _subscriptions.Add(new DependencyInjection());
                 PluginContext.Operations.AddNotificationMessage(
                     $"{Resource.PluginStartedSuccessfully} {GlobalConst.NamePlugin}",
                     $"{GlobalConst.NamePlugin}");

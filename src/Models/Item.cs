@@ -25,7 +25,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Models
         /// </summary>
         /// <param name="productItem">позиция продукта из заказа</param>
         public Item(IOrderProductItem productItem) :
-            base(string.IsNullOrEmpty(productItem.Product.FullName) == true ? productItem.Product.Name : productItem.Product.FullName,
+            base(string.IsNullOrEmpty(productItem.Product.FullName) ? productItem.Product.Name : productItem.Product.FullName,
             productItem.Amount,
             productItem.Product.MeasuringUnit.Name,
             productItem.Price,
@@ -58,7 +58,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Models
         /// <param name="compoundItem">позиция составного модификатора из заказа</param>
         public Item(IOrderCompoundItemComponent compoundItem, string sizeName, decimal amount,
             IEnumerable<IOrderModifierItem> modifiers) :
-            base((string.IsNullOrEmpty(compoundItem.Product.FullName) == true ? compoundItem.Product.Name : compoundItem.Product.FullName) + " " + sizeName,
+            base((string.IsNullOrEmpty(compoundItem.Product.FullName) ? compoundItem.Product.Name : compoundItem.Product.FullName) + " " + sizeName,
             amount,
             compoundItem.Product.MeasuringUnit.Name,
             compoundItem.Price,

@@ -64,7 +64,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Models
         /// </summary> 
         /// <param name = "modifierItem" > модификатор позиции продукта из заказа </param>
         public Modifier(IOrderModifierItem modifierItem) : this(
-            string.IsNullOrEmpty(modifierItem.Product.FullName) == true ? modifierItem.Product.Name : modifierItem.Product.FullName,
+            string.IsNullOrEmpty(modifierItem.Product.FullName) ? modifierItem.Product.Name : modifierItem.Product.FullName,
             modifierItem.Amount,
             modifierItem.Product.MeasuringUnit.Name,
             modifierItem.Price,
@@ -99,7 +99,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Models
                 return VATPerc.Б.ToString();
             }
 
-            if (Enum.IsDefined(typeof(VATPerc), (int)taxDecimal) == false)
+            if (!Enum.IsDefined(typeof(VATPerc), (int)taxDecimal))
             {
                 return VATPerc.Б.ToString();
             }

@@ -69,10 +69,8 @@ private static void ExecuteCommand(Func<object> action)
 		//При ошибке отменяем чек
 		ExecuteReceipt.ReceiptCancel(_fP);
 
-		var lastError = lastErrorString;
-
 		//Выбрасываем исключение
-		throw new Api.Exceptions.PaymentActionFailedException(@"LastError: " + lastError + " "
+		throw new Api.Exceptions.PaymentActionFailedException(@"LastError: " + lastErrorString + " "
 			+ Resource.ResourceManager.GetString("CommandNotExecutedString", CultureInfo.CurrentCulture) + " "
 			+ errorCode + " " + Environment.NewLine, false);
 	}
@@ -174,7 +172,7 @@ private static void ExecuteCommand(Func<object> action)
 						}
 						else
 							result.ResultData =
-								new System.Collections.Generic.Dictionary<string, string> //Результат - помилка
+								new Dictionary<string, string> //Результат - помилка
 								{
 									{
 										"Error",

@@ -53,7 +53,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
             string EIK;
             string customerAddress;
             _log.StartMethod($"isRefund is {isRefund}");
-            var EIKType = '^'.ToString();
+            var EIKType = "^";
             var sellerName = chequeTask.CashierName;
             if (isRefund)
             {

@@ -53,7 +53,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                 }
 
                 // Connect to the device using RS232 driver
-                _errorCode = _fP.set_RS232(int.Parse(_comPort), int.Parse((_baudRate)?.ToString()));
+                _errorCode = _fP.set_RS232(int.Parse(_comPort), int.Parse(_baudRate));
 
                 if (_errorCode != 0)// PORT_OK  0
                 {

@@ -44,7 +44,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
         internal static decimal GetTotalIncomeSum()
         {
-            string Option = 0.ToString();
+            string Option = "0";
             string SumA = string.Empty, SumB = string.Empty, SumC = string.Empty, SumD = string.Empty,
                 SumE = string.Empty, SumF = string.Empty, SumG = string.Empty, SumH = string.Empty;
 
@@ -86,7 +86,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
 
             string status = "";
 
-            string inputValue = 'P'.ToString();
+            string inputValue = "P";
 
             #endregion
 
@@ -141,7 +141,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
         {
 
             string Status = string.Empty;
-            string inputValue = 'D'.ToString();
+            string inputValue = "D";
 
             FiscalCommand(() =>
                 ExecuteCommands.CmdCommand(_fP, CMD_PRINTER_STATUS, inputValue, ref Status));

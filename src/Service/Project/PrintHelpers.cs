@@ -15,7 +15,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
 
     private static IEnumerable<string> GetPrepaymentsStrings(ChequeTask chequeTask)
     {
-      if (PluginPaymentHelps.IsTherePrepayment(chequeTask) == false)
+      if (!PluginPaymentHelps.IsTherePrepayment(chequeTask))
       {
         return Enumerable.Empty<string>();
       }

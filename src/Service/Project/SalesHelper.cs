@@ -41,13 +41,13 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
         /// <summary>
         /// Конвертация десятичной дроби к изменяемому формату.
         /// </summary>
-        public static string DecimalToFormattedStrings(Brarovo.Front.Api.Data.Device.Tasks.ChequeTask chequeTask, bool isRefund, string convertFormat)
+        public static string DecimalToFormattedStrings(ChequeTask chequeTask, bool isRefund, string convertFormat)
         {
             if (isRefund)
             {
-                return DecimalToFormattedStrings(new decimal?(chequeTask.CashPayment + chequeTask.CardPayments.Sum(x => x.Sum) + chequeTask.PrepaymentSum), convertFormat);
+                return DecimalToFormattedStrings(chequeTask.CashPayment + chequeTask.CardPayments.Sum(x => x.Sum) + chequeTask.PrepaymentSum, convertFormat);
             }
-            return DecimalToFormattedStrings(new decimal?(chequeTask.CashPayment + chequeTask.PrepaymentSum), convertFormat);
+            return DecimalToFormattedStrings(chequeTask.CashPayment + chequeTask.PrepaymentSum, convertFormat);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
         /// <summary>
         /// Сохранение платежного документа.
         /// </summary>
-        public static void SaveOrderEntity(FP3530.CFD_BGR myFP, Brarovo.Front.Api.Data.Device.Tasks.ChequeTask chequeTask, IStorage storage, string fiscalReceiptCount, string unp)
+        public static void SaveOrderEntity(FP3530.CFD_BGR myFP, ChequeTask chequeTask, IStorage storage, string fiscalReceiptCount, string unp)
         {
             var orderNumber = NO_INVOICE_NUMBER;
             if (IsInvoice(chequeTask))
@@ -162,7 +162,7 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.Project
         /// </summary>
         public static decimal StringToDecimal(string cashSum)
         {
-            return string.IsNullOrEmpty(cashSum) ? 0m : ((decimal)Decimal.Parse(cashSum) / (decimal)100);
+            return string.IsNullOrEmpty(cashSum) ? 0m : decimal.Parse(cashSum) / 100;
         }
 
         /// <summary>
