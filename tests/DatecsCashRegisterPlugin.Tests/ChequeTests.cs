@@ -16,7 +16,7 @@ using Xunit;
 
 namespace DatecsCashRegisterPlugin.Tests
 {
-    /// <summary>J7 fiscal cheque and J8 detailed cheque, through the device the factory created.</summary>
+    /// <summary>Fiscal cheque and detailed cheque, through the device the factory created.</summary>
     public class ChequeTests : TestHost
     {
         private static readonly string Divider = new string('-', 42);

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace DatecsCashRegisterPlugin.Tests
 {
-    /// <summary>J1 (start failure), J3 to J6: settings form, device creation and life, open session.</summary>
+    /// <summary>Plug-in start failure, settings form, device creation and life, open session.</summary>
     public class DeviceTests : TestHost
     {
         [Fact]

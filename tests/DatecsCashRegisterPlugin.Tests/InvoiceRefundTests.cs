@@ -18,7 +18,7 @@ using Xunit;
 
 namespace DatecsCashRegisterPlugin.Tests
 {
-    /// <summary>J9 fiscal invoice, J10 refund, J11 refund link, and the order storage they rest on.</summary>
+    /// <summary>Fiscal invoice, refund, refund link, and the order storage they rest on.</summary>
     public class InvoiceRefundTests : TestHost
     {
         private const string CustomerName = "Balkan Trading Company Limited";

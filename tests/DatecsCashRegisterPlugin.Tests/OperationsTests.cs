@@ -12,7 +12,7 @@ using Xunit;
 
 namespace DatecsCashRegisterPlugin.Tests
 {
-    /// <summary>J12 to J17: pay in/out, reports, register data, service commands, copies, driver factory.</summary>
+    /// <summary>Pay in/out, reports, register data, service commands, copies, driver factory.</summary>
     public class OperationsTests : TestHost
     {
         [Fact]

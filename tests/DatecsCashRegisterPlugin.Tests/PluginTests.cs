@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DatecsCashRegisterPlugin.Tests
 {
-    /// <summary>J1, J2: the plug-in's start, stop and culture change.</summary>
+    /// <summary>The plug-in's start, stop and culture change.</summary>
     public class PluginTests : TestHost
     {
         [Fact]
