@@ -289,7 +289,6 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     "outputAmount", ref outputAmount) != 0)
                     return myFP.lastError_Code;
                 result = myFP.lastError_Code;
-                var text = myFP.lastError_Message;
             }
             catch (Exception ex)
             {

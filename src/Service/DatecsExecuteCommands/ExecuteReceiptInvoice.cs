@@ -14,16 +14,16 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
         public static int Open(CFD_BGR myFP, string operatorNumber, string operatorPassword, string tillNumber, string invoice, string UNP, ref string allReceiptCount, ref string fiscalReceiptCount)
         {
             PluginHelpers.Debug(PluginContext.Log, MethodBase.GetCurrentMethod().Name + "(\"_fP\", " + operatorNumber + ", " + "***" + ", " + tillNumber + ", " + invoice + ", " + UNP + ")");
-            var method = -1;
+            var result = -1;
             if (myFP == null)
             {
-                return method;
+                return result;
             }
             try
             {
                 if (!myFP.connected_ToDevice)
                 {
-                    return method;
+                    return result;
                 }
 
                 if (myFP.set_InputParam_ByName("048_receipt_Invoice_Open", "OperatorNumber", operatorNumber) != 0)
@@ -59,25 +59,25 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
             }
             catch (Exception ex)
             {
-                method = -1;
+                result = -1;
                 PluginContext.Log.Error(MethodBase.GetCurrentMethod().Name + " :: " + ex.Message);
             }
-            return method;
+            return result;
         }
 
         public static int PrintClientInfo(CFD_BGR myFP, string EIKType, string EIK, string sellerName, string receiverName, string ClientName, string TaxNo, string Address1)
         {
             _log.StartMethod("(\"_fP\", " + EIKType + ", " + EIK + ", " + sellerName + ", " + receiverName + ", " + ClientName + ", " + TaxNo + ", " + Address1 + ")");
-            var method = -1;
+            var result = -1;
             if (myFP == null)
             {
-                return method;
+                return result;
             }
             try
             {
                 if (!myFP.connected_ToDevice)
                 {
-                    return method;
+                    return result;
                 }
                 if (myFP.set_InputParam_ByName("057_receipt_PrintClientInfo_06", "EIKType", EIKType) != 0)
                 {
@@ -114,32 +114,31 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                 }
 
                 //Return result with error code from the device
-                method = myFP.lastError_Code;
-                var message = myFP.lastError_Message;
+                result = myFP.lastError_Code;
             }
             catch (Exception ex)
             {
-                method = -1;
+                result = -1;
                 _log.DebugError(ex);
             }
-            _log.FinishMethod("Result is", method);
-            return method;
+            _log.FinishMethod("Result is", result);
+            return result;
         }
 
         public static int RefundInvoiceOpen(CFD_BGR myFP, string OperatorNumber, string OperatorPassword, string TillNumber, string InvoiceNumber, string UNP,
                                             string Storno_Type, string Storno_DocumentNumber, string Storno_UNP, string Storno_DateTime, string Storno_FMNumber, string Storno_Reason, ref string AllReceiptCount, ref string StornoReceiptCount)
         {
             PluginHelpers.Debug(PluginContext.Log, MethodBase.GetCurrentMethod().Name + "(\"_fP\", " + OperatorNumber + ", " + "***" + ", " + TillNumber + ", " + InvoiceNumber + ", " + UNP + ", " + Storno_Type + ", " + Storno_DocumentNumber + ", " + Storno_UNP + ", " + Storno_DateTime + ", " + Storno_FMNumber + ", " + Storno_Reason + ")");
-            var method = -1;
+            var result = -1;
             if (myFP == null)
             {
-                return method;
+                return result;
             }
             try
             {
                 if (!myFP.connected_ToDevice)
                 {
-                    return method;
+                    return result;
                 }
                 if (myFP.set_InputParam_ByName("046_receipt_StornoOpen_A16", "OperatorNumber", OperatorNumber) != 0)
                 {
@@ -201,29 +200,28 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                 {
                     return myFP.lastError_Code;
                 }
-                method = myFP.lastError_Code;
-                var message = myFP.lastError_Message;
+                result = myFP.lastError_Code;
             }
             catch (Exception ex)
             {
-                method = -1;
+                result = -1;
                 PluginContext.Log.Error(MethodBase.GetCurrentMethod().Name + " :: " + ex.Message);
             }
-            return method;
+            return result;
         }
 
         public static int GetInvoiceRange(CFD_BGR myFP, ref string Value_Start, ref string Value_End, ref string Value_Current)
         {
-            var method = -1;
+            var result = -1;
             if (myFP == null)
             {
-                return method;
+                return result;
             }
             try
             {
                 if (!myFP.connected_ToDevice)
                 {
-                    return method;
+                    return result;
                 }
 
                 if (myFP.execute_Command_ByName("066_info_Get_InvoiceRange") != 0)
@@ -247,14 +245,14 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     return myFP.lastError_Code;
                 }
 
-                method = myFP.lastError_Code;
+                result = myFP.lastError_Code;
             }
             catch (Exception ex)
             {
-                method = -1;
+                result = -1;
                 PluginContext.Log.Error(MethodBase.GetCurrentMethod().Name + " :: " + ex.Message);
             }
-            return method;
+            return result;
         }
     }
 }
