@@ -12,39 +12,39 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
         public static int GetCashInfo(CFD_BGR myFP, ref string errorCode, ref string cashSum, ref string servIn, ref string servOut)
         {
             _log.StartMethod();
-            int flag = -1;
+            int result = -1;
             errorCode = "";
 
-            if (myFP == null) return flag;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.execute_Command_ByName("070_info_Get_CashIn_CashOut") != 0) return myFP.lastError_Code;
                     if (myFP.get_OutputParam_ByName("070_info_Get_CashIn_CashOut", "CashSum", ref cashSum) != 0) return myFP.lastError_Code;
                     if (myFP.get_OutputParam_ByName("070_info_Get_CashIn_CashOut", "ServIn", ref servIn) != 0) return myFP.lastError_Code;
                     if (myFP.get_OutputParam_ByName("070_info_Get_CashIn_CashOut", "ServOut", ref servOut) != 0) return myFP.lastError_Code;
                     if (myFP.get_OutputParam_ByName("070_info_Get_CashIn_CashOut", "ErrorCode", ref errorCode) != 0) return myFP.lastError_Code;
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception ex)
                 {
-                    flag = -1;
+                    result = -1;
                     _log.DebugError(ex);
                 }
             }
             _log.FinishMethod();
-            return flag;
+            return result;
         }
 
         public static int ReceiptNonFiscalText(CFD_BGR myFP, string inputText)
         {
-            int flag = -1;
-            if (myFP == null) return flag;
+            int result = -1;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.set_InputParam_ByName("042_receipt_NonFiscal_Text", "InputText", inputText) != 0)
                     {
                         return myFP.lastError_Code;
@@ -53,25 +53,25 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     {
                         return myFP.lastError_Code;
                     }
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception ex)
                 {
                     _log.DebugError(ex);
-                    flag = -1;
+                    result = -1;
                 }
             }
-            return flag;
+            return result;
         }
 
         public static int TransactionStatus(CFD_BGR myFP, string option, ref string open, ref string items, ref string amount, ref string tender)
         {
-            int flag = -1;
-            if (myFP == null) return flag;
+            int result = -1;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.set_InputParam_ByName("076_info_Get_FTransactionStatus", "Option", option) != 0)
                     {
                         return myFP.lastError_Code;
@@ -96,20 +96,20 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     {
                         return myFP.lastError_Code;
                     }
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception ex)
                 {
                     _log.DebugError(ex);
-                    flag = -1;
+                    result = -1;
                 }
             }
-            return flag;
+            return result;
         }
         public static int CmdCommand(CFD_BGR myFP, int cmd, string inputValue, ref string outputValue)
         {
             _log.StartMethod($"(\"_fP\", {cmd}, : {inputValue})");
-            int flag = 0;
+            int result = 0;
             try
             {
                 if (myFP.execute_Command(cmd, inputValue, ref outputValue) != 0)
@@ -120,20 +120,20 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
             catch (Exception ex)
             {
                 _log.DebugError(ex);
-                flag = -1;
+                result = -1;
             }
             _log.FinishMethod();
-            return flag;
+            return result;
         }
 
         public static int SetDateTime(CFD_BGR myFP, string DateTime)
         {
-            int flag = -1;
-            if (myFP == null) return flag;
+            int result = -1;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.set_InputParam_ByName("061_config_Set_DateTime", "DateTime", DateTime) != 0)
                     {
                         return myFP.lastError_Code;
@@ -142,24 +142,24 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     {
                         return myFP.lastError_Code;
                     }
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception ex)
                 {
                     _log.DebugError(ex);
-                    flag = -1;
+                    result = -1;
                 }
             }
-            return flag;
+            return result;
         }
         public static int GetAdditionalDailyInfo(CFD_BGR myFP, string Option, ref string SumA, ref string SumB, ref string SumC, ref string SumD, ref string SumE, ref string SumF, ref string SumG, ref string SumH)
         {
-            int flag = -1;
-            if (myFP == null) return flag;
+            int result = -1;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.set_InputParam_ByName("065_info_Get_AdditionalDailyInfo_01", "Option", Option) != 0)
                     {
                         return myFP.lastError_Code;
@@ -200,15 +200,15 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     {
                         return myFP.lastError_Code;
                     }
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception ex)
                 {
                     PluginContext.Log.Error(MethodBase.GetCurrentMethod().Name + " :: " + ex.Message);
-                    flag = -1;
+                    result = -1;
                 }
             }
-            return flag;
+            return result;
         }
 
         public static int GetCurrentInfo(CFD_BGR myFP, ref string InvNumber)
@@ -223,12 +223,12 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
             string TaxG = "";
             string TaxH = "";
             string Inv = "";
-            int flag = -1;
-            if (myFP == null) return flag;
+            int result = -1;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.execute_Command_ByName("103_receipt_Current_Info") != 0)
                     {
                         return myFP.lastError_Code;
@@ -277,24 +277,24 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     {
                         return myFP.lastError_Code;
                     }
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception)
                 {
-                    flag = -1;
+                    result = -1;
                 }
             }
-            return flag;
+            return result;
         }
 
         public static int execute_119_klen_Print_Document(CFD_BGR myFP, string Subcommand_01, string FontSize, string DocumentType, string DocumentNumber, ref string fAnswer)
         {
-            int flag = -1;
-            if (myFP == null) return flag;
+            int result = -1;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.set_InputParam_ByName("119_klen_Print_Document", "Subcommand_01", Subcommand_01) != 0)
                     {
                         return myFP.lastError_Code;
@@ -319,24 +319,24 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     {
                         return myFP.lastError_Code;
                     }
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception ex)
                 {
                     PluginContext.Log.Error(MethodBase.GetCurrentMethod().Name + " :: " + ex.Message);
-                    flag = -1;
+                    result = -1;
                 }
             }
-            return flag;
+            return result;
         }
         public static int execute_119_klen_Print_DocsInRange(CFD_BGR myFP, string Subcommand_01, string FontSize, string DocumentType, string StartNumber, string EndNumber, ref string fAnswer)
         {
-            int flag = -1;
-            if (myFP == null) return flag;
+            int result = -1;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.set_InputParam_ByName("119_klen_Print_DocsInRange", "Subcommand_01", Subcommand_01) != 0)
                     {
                         return myFP.lastError_Code;
@@ -365,25 +365,25 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     {
                         return myFP.lastError_Code;
                     }
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception ex)
                 {
                     PluginContext.Log.Error(MethodBase.GetCurrentMethod().Name + " :: " + ex.Message);
-                    flag = -1;
+                    result = -1;
                 }
             }
-            return flag;
+            return result;
         }
 
         public static int execute_079_report_FMByDateRange_Short(CFD_BGR myFP, string FromDate, string ToDate)
         {
-            int flag = -1;
-            if (myFP == null) return flag;
+            int result = -1;
+            if (myFP == null) return result;
             {
                 try
                 {
-                    if (!myFP.connected_ToDevice) return flag;
+                    if (!myFP.connected_ToDevice) return result;
                     if (myFP.set_InputParam_ByName("079_report_FMByDateRange_Short", "FromDate", FromDate) != 0)
                     {
                         return myFP.lastError_Code;
@@ -396,15 +396,15 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.Service.DatecsExecuteComman
                     {
                         return myFP.lastError_Code;
                     }
-                    flag = myFP.lastError_Code;
+                    result = myFP.lastError_Code;
                 }
                 catch (Exception ex)
                 {
                     PluginContext.Log.Error(MethodBase.GetCurrentMethod().Name + " :: " + ex.Message);
-                    flag = -1;
+                    result = -1;
                 }
             }
-            return flag;
+            return result;
         }
     }
 }
