@@ -135,16 +135,16 @@ namespace Brarovo.Front.Api.DatecsCashRegisterPlugin.DatecsCashRegisters.Service
                 var modifiedPrepaymentSum = -prepaymentSumForItem;
 
                 SalesHelper.GetDiscountOrIncreaseAmount(saleIncrease, saleDiscount, out var discountOrIncreaseAmount);
-                var flagControl = SalesHelper.DecimalToFormattedStrings(saleIncrease == decimal.Zero
+                var correctionSum = SalesHelper.DecimalToFormattedStrings(saleIncrease == decimal.Zero
                     ? modifiedPrepaymentSum + discountOrIncreaseAmount
                     : modifiedPrepaymentSum, "F2");
-                FiscalCommand(() => ExecuteReceipt.SaleDiscountOrIncrease(_fP, firstPartName, secondPartName, taxGroup, singlePrice, quantity, flagControl));
+                FiscalCommand(() => ExecuteReceipt.SaleDiscountOrIncrease(_fP, firstPartName, secondPartName, taxGroup, singlePrice, quantity, correctionSum));
             }
             else if (saleDiscount > decimal.Zero || saleIncrease > decimal.Zero)
             {
                 SalesHelper.GetDiscountOrIncreaseAmount(saleIncrease, saleDiscount, out var discountOrIncreaseAmount);
-                var flagControl = SalesHelper.DecimalToFormattedStrings(discountOrIncreaseAmount, "F2");
-                FiscalCommand(() => ExecuteReceipt.SaleDiscountOrIncrease(_fP, firstPartName, secondPartName, taxGroup, singlePrice, quantity, flagControl));
+                var correctionSum = SalesHelper.DecimalToFormattedStrings(discountOrIncreaseAmount, "F2");
+                FiscalCommand(() => ExecuteReceipt.SaleDiscountOrIncrease(_fP, firstPartName, secondPartName, taxGroup, singlePrice, quantity, correctionSum));
             }
             _log.FinishMethod();
         }
